@@ -1,0 +1,6 @@
+namespace FENRATRA.Services
+{
+    public class UserService
+    {
+    }
+}
