@@ -1,7 +1,5 @@
 using FENRATRA.CustomControls;
-using FENRATRA.CustomControls.Base;
 using FENRATRA.Views;
-using SQLiteNetExtensions.Attributes;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;

@@ -70,6 +70,40 @@ namespace FENRATRA.Services
             }
         }
 
+        /// <summary>
+        /// Asks the server for the current versions; a version for this platform other than
+        /// Common.AppVersion makes BuildingPage ask for the update.
+        /// </summary>
+        public async Task GetAppVersion()
+        {
+            try
+            {
+                if (ServerDetailService.Path_GetAppVersion.StartsWith("http") || ServerDetailService.Path_GetAppVersion.StartsWith("https"))
+                {
+                    using (var client = new HttpClient())
+                    {
+                        //setup HttpClient
+                        client.DefaultRequestHeaders.Accept.Clear();
+                        HttpResponseMessage response = await client.GetAsync(ServerDetailService.Path_GetAppVersion);
+                        if (response.StatusCode == HttpStatusCode.OK)
+                        {
+                            var jsonval = await response.Content.ReadAsStringAsync();
+                            var appVersionModel = JsonConvert.DeserializeObject<AppVersionModel>(jsonval);
+                            if (appVersionModel != null)
+                            {
+                                var serverVersion = Device.RuntimePlatform == Device.iOS ? appVersionModel.IphoneVersion : appVersionModel.AndroidAppVersion;
+                                ServerDetailService.ShowVersionError = !string.IsNullOrEmpty(serverVersion) && serverVersion != Common.AppVersion;
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionService.ToLogUnhandledException(ex, "[AppLevelService/GetAppVersion()]");
+            }
+        }
+
         public async Task InsertDataToSharepoint(FenratraAppBuildingModel buildingModel)
         {
             var result = "Error";

@@ -4,8 +4,8 @@ namespace FENRATRA.Services
     {
         public static bool StartTimer = true;
 
-        internal static string baseUrl = "http://api.example";
-        internal static string baseUrlOFHB = "http://status.example";
+        internal static string baseUrl = System.Environment.GetEnvironmentVariable("FENRATRA_API_URL") ?? "http://api.example";
+        internal static string baseUrlOFHB = System.Environment.GetEnvironmentVariable("FENRATRA_STATUS_URL") ?? "http://status.example";
         internal static string gettoken = baseUrl + "/api/Account/Token";
         internal static string RestUrl = baseUrl + "/api/Account/Login";
         internal static string Path_SaveException = baseUrl + "/api/Account/SaveException";

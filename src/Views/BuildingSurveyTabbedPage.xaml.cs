@@ -10,8 +10,69 @@ using Xamarin.Forms.Xaml;
 
 namespace FENRATRA.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BuildingSurveyTabbedPage : TabbedPage
     {
+        BuildingModel buildingModel;
+        List<CrackImageModel> crackImageModels = new List<CrackImageModel>();
+        int imageNumber = 0;
+
+        public BuildingSurveyTabbedPage(BuildingModel model)
+        {
+            InitializeComponent();
+            buildingModel = model;
+            BindingContext = buildingModel;
+            BindDataFromLocalBuilding();
+            // When the app goes to sleep the survey is saved as it stands, with its stored status,
+            // as a tab change does.
+            MessagingCenter.Subscribe<App>(this, "OnSleep", (sender) => BuildingSurveyTabbedPage_CurrentPageChanged(this, EventArgs.Empty));
+        }
+
+        /// <summary>
+        /// Shows the photos taken and the signatures drawn while this page was covered.
+        /// </summary>
+        protected override void OnAppearing()
+        {
+            try
+            {
+                base.OnAppearing();
+                BindFaultImagesDetails();
+                if (!string.IsNullOrEmpty(Services.Common.Signature_Path1))
+                    Image_Signature1.Source = ImageSource.FromFile(Services.Common.Signature_Path1);
+                if (!string.IsNullOrEmpty(Services.Common.Signature_Path2))
+                    Image_Signature2.Source = ImageSource.FromFile(Services.Common.Signature_Path2);
+            }
+            catch (Exception ex)
+            {
+                ExceptionService.ToLogUnhandledException(ex, "[BuildingSurveyTabbedPage/OnAppearing()]");
+            }
+        }
+
+        async void Image_Signature1_Tapped(object sender, EventArgs e)
+        {
+            try
+            {
+                // The surveyor's signature name contains "Survey", which SignaturePage reads.
+                await Navigation.PushModalAsync(new SignaturePage(buildingModel.AutoId + "_" + buildingModel.BuildingId.Trim() + "_SurveyorSign.png"));
+            }
+            catch (Exception ex)
+            {
+                ExceptionService.ToLogUnhandledException(ex, "[BuildingSurveyTabbedPage/Image_Signature1_Tapped()]");
+            }
+        }
+
+        async void Image_Signature2_Tapped(object sender, EventArgs e)
+        {
+            try
+            {
+                await Navigation.PushModalAsync(new SignaturePage(buildingModel.AutoId + "_" + buildingModel.BuildingId.Trim() + "_OwnerSign.png"));
+            }
+            catch (Exception ex)
+            {
+                ExceptionService.ToLogUnhandledException(ex, "[BuildingSurveyTabbedPage/Image_Signature2_Tapped()]");
+            }
+        }
+
         /// <summary>
         /// Loads the stored survey for this building into the page, restoring its signatures, crack
         /// images and units; when no record exists it creates one.
@@ -327,7 +388,7 @@ namespace FENRATRA.Views
         {
             try
             {
-                SaveToLocalDB();
+                SaveToLocalDB(true);
                 await DisplayAlert("Success", "Building details saved in local database and marked as completed successfully! \nClick on sync button to send all completed building details to server.", "OK");
             }
             catch (Exception ex)

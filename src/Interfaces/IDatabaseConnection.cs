@@ -1,0 +1,7 @@
+namespace FENRATRA
+{
+    public interface IDatabaseConnection
+    {
+        SQLite.SQLiteConnection DbConnection();
+    }
+}

@@ -1,0 +1,7 @@
+namespace FENRATRA.ViewModels
+{
+    public class ForgotPasswordViewModel
+    {
+        public string Email { get; set; }
+    }
+}
