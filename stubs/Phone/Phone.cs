@@ -32,6 +32,7 @@ namespace Phone
             System.Threading.SynchronizationContext.SetSynchronizationContext(mainThread);
             Device.PlatformServices = new PlatformServices(mainThread);
             Device.SetIdiom(TargetIdiom.Phone);
+            Device.Info = new PhoneDeviceInfo();
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
             DependencyService.Register<FENRATRA.IWakeLockService, PhoneWakeLock>();
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, OnAlert);
@@ -132,10 +133,10 @@ namespace Phone
             foreach (var page in now)
                 Enable(page);
             now[0].Layout(Screen);
-            foreach (var page in now.Where(page => !before.Contains(page)))
-                page.SendAppearing();
             if (before.LastOrDefault() != now.Last())
                 output.WriteLine("PAGE " + Title(now.Last()));
+            foreach (var page in now.Where(page => !before.Contains(page)))
+                page.SendAppearing();
             return true;
         }
 
@@ -186,6 +187,8 @@ namespace Phone
                 return;
             if (view is Button button)
                 button.SendClicked();
+            else if (view is Switch toggle)
+                toggle.SetValueFromRenderer(Switch.IsToggledProperty, !toggle.IsToggled);
             else
                 view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
         }

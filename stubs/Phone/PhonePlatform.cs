@@ -147,6 +147,16 @@ namespace Phone
         }
     }
 
+    /// <summary>The phone's screen: 1080 x 1920 pixels at density 3.</summary>
+    class PhoneDeviceInfo : DeviceInfo
+    {
+        public override Size PixelScreenSize => new Size(1080, 1920);
+
+        public override Size ScaledScreenSize => new Size(360, 640);
+
+        public override double ScalingFactor => 3;
+    }
+
     public class SystemResources : ISystemResourcesProvider
     {
         public IResourceDictionary GetSystemResources() => new ResourceDictionary();
