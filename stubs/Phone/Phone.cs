@@ -25,6 +25,7 @@ namespace Phone
         Page mainPage;
         bool nextAnswer = true;
         long fingers;
+        static Phone current;
 
         public Phone(TextWriter output)
         {
@@ -35,6 +36,10 @@ namespace Phone
             Device.Info = new PhoneDeviceInfo();
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
             DependencyService.Register<FENRATRA.IWakeLockService, PhoneWakeLock>();
+            // One phone answers the alerts: a new one (a test's) takes over from the last.
+            if (current != null)
+                MessagingCenter.Unsubscribe<Page, AlertArguments>(current, Page.AlertSignalName);
+            current = this;
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, OnAlert);
         }
 
