@@ -5,6 +5,10 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using FENRATRA.Helpers;
+using FENRATRA.Models;
+using FENRATRA.Views;
+using SkiaSharp;
+using Xamarin.Forms;
 using FENRATRA.Services;
 using Xunit;
 
@@ -27,6 +31,9 @@ namespace FENRATRA.Tests
             _ = api.Value;
             DataFolder = Directory.CreateTempSubdirectory("fenratra-").FullName;
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
+            // The phone's storage, where the app keeps its photos, signatures and error log.
+            if (Directory.Exists(Storage))
+                Directory.Delete(Storage, true);
             Common.token = null;
             Common.TokenExpireDate = null;
             Common.crackImageModels = new List<Models.CrackImageModel>();
@@ -37,11 +44,32 @@ namespace FENRATRA.Tests
             Phone = new Phone.Phone(output);
         }
 
+        public const string Storage = "/storage/emulated/0/FENRATRA";
+
         public static Api.Store Api => api.Value;
 
         public string DataFolder { get; }
 
         public Phone.Phone Phone { get; }
+
+        /// <summary>Shows the buildings of a project, as choosing it past the start's checks does.</summary>
+        public void OpenBuildings(int projectId = 1)
+        {
+            Phone.Open(() => new App { MainPage = new NavigationPage(new BuildingPage(new ProjectModel { Id = projectId, ProjectName = "Metro Line 3" })) });
+        }
+
+        /// <summary>A picture for the phone's camera: a 1200 x 1200 light grey JPEG.</summary>
+        public string Picture()
+        {
+            var path = Path.Combine(DataFolder, "crack.jpg");
+            using (var bitmap = new SKBitmap(1200, 1200))
+            using (var canvas = new SKCanvas(bitmap))
+            {
+                canvas.Clear(SKColors.LightGray);
+                File.WriteAllBytes(path, SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Jpeg, 90).ToArray());
+            }
+            return path;
+        }
 
         /// <summary>Runs the commands and returns what the phone printed for them.</summary>
         public string Run(params string[] commands)

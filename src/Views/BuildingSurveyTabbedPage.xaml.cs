@@ -23,6 +23,9 @@ namespace FENRATRA.Views
             buildingModel = model;
             BindingContext = buildingModel;
             BindDataFromLocalBuilding();
+            // Wired once the model is loaded: the tabs added by InitializeComponent change the
+            // current page before there is a building to save.
+            CurrentPageChanged += BuildingSurveyTabbedPage_CurrentPageChanged;
             // When the app goes to sleep the survey is saved as it stands, with its stored status,
             // as a tab change does.
             MessagingCenter.Subscribe<App>(this, "OnSleep", (sender) => BuildingSurveyTabbedPage_CurrentPageChanged(this, EventArgs.Empty));

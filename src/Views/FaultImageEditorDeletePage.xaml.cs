@@ -30,7 +30,7 @@ namespace FENRATRA.Views
         private string ImageName=string.Empty;
         float right = 0, bottom = 0;
         bool isSmallImage = false;
-        string ImageFolder = "/storage/emulated/0/FENRATRATemplate/FaultImages";
+        string ImageFolder = "/storage/emulated/0/FENRATRA/FaultImages";
         readonly SKPaint paint = new SKPaint
         {
             Style = SKPaintStyle.Stroke,

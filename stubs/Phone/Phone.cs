@@ -23,7 +23,7 @@ namespace Phone
         readonly MainThread mainThread = new MainThread();
         List<Page> shown = new List<Page>();
         Page mainPage;
-        bool nextAnswer = true;
+        readonly Queue<bool> answers = new Queue<bool>();
         long fingers;
         static Phone current;
 
@@ -95,7 +95,10 @@ namespace Phone
                     Do(() => Draw(words[1], new Point(p[0], p[1]), new Point(p[2], p[3])));
                     break;
                 case "photo": ((Plugin.Media.MediaImplementation)Plugin.Media.CrossMedia.Current).NextPhoto = Path.GetFullPath(Rest(1)); break;
-                case "answer": nextAnswer = words[1] == "yes"; break;
+                case "answer":
+                    foreach (var word in words.Skip(1))
+                        answers.Enqueue(word == "yes");
+                    break;
                 case "back": Do(Back); break;
                 case "sleep": Do(() => App.SendSleep()); break;
                 default: output.WriteLine("unknown command: " + words[0]); break;
@@ -141,7 +144,12 @@ namespace Phone
             if (before.LastOrDefault() != now.Last())
                 output.WriteLine("PAGE " + Title(now.Last()));
             foreach (var page in now.Where(page => !before.Contains(page)))
+            {
                 page.SendAppearing();
+                // The renderers paint a canvas when its page comes on screen.
+                foreach (var canvas in Views(page).OfType<SkiaSharp.Views.Forms.SKCanvasView>())
+                    canvas.InvalidateSurface();
+            }
             return true;
         }
 
@@ -166,10 +174,7 @@ namespace Phone
         void OnAlert(Page page, AlertArguments alert)
         {
             output.WriteLine(("ALERT " + alert.Title + ": " + alert.Message).TrimEnd());
-            var answer = alert.Accept != null && nextAnswer;
-            if (alert.Accept != null)
-                nextAnswer = true;
-            alert.SetResult(answer);
+            alert.SetResult(alert.Accept != null && (answers.Count == 0 || answers.Dequeue()));
         }
 
         void Type(InputView input, string text)
