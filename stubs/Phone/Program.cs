@@ -19,7 +19,7 @@ namespace Phone
                 }
                 catch (Exception ex)
                 {
-                    Console.WriteLine("ERROR " + ex);
+                    Console.WriteLine("ERROR " + ex.Message);
                 }
             }
         }
