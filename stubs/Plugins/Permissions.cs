@@ -50,6 +50,6 @@ namespace Plugin.Permissions
 
     public static class CrossPermissions
     {
-        public static IPermissions Current { get; set; } = new PermissionsImplementation();
+        public static IPermissions Current { get; } = new PermissionsImplementation();
     }
 }

@@ -47,11 +47,9 @@ namespace SignaturePad.Forms
         /// <summary>The strokes the finger drew, each a list of points in the pad's units.</summary>
         public List<IList<Point>> Strokes { get; } = new List<IList<Point>>();
 
-        public bool IsBlank => Strokes.All(s => s.Count == 0);
-
         public Task<Stream> GetImageStreamAsync(SignatureImageFormat format)
         {
-            if (IsBlank)
+            if (Strokes.All(s => s.Count == 0))
                 return Task.FromResult<Stream>(null);
             var points = Strokes.SelectMany(s => s).ToList();
             var margin = StrokeWidth;
