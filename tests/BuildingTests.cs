@@ -6,6 +6,7 @@ using FENRATRA.Services;
 using FENRATRA.SqliteServices;
 using FENRATRA.Views;
 using SkiaSharp;
+using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 using Xunit;
 
@@ -70,6 +71,29 @@ namespace FENRATRA.Tests
             var printed = session.Run("show").Replace("\r", "");
             Assert.Contains("lstBuildings: 2 items\n    [0] Building ID: | SUBMITTED | B2", printed);
             Assert.Contains("    [1] Building ID: | NOT-SUBMITTED | B1", printed);
+        }
+
+        [Fact]
+        public void EachBuildingRowIsPaintedInItsBuildingsColours()
+        {
+            var session = new AppSession();
+            Building("B1");
+            Building("B2");
+            session.OpenBuildings();
+            var list = session.Phone.Find<ListView>("lstBuildings");
+            var buildings = list.ItemsSource.Cast<BuildingModel>().ToList();
+            Assert.NotEqual(buildings[0].Colors.Accent, buildings[1].Colors.Accent);
+            for (var row = 0; row < 2; row++)
+            {
+                var canvas = ((Grid)((ViewCell)list.TemplatedItems[row]).View).Children.OfType<SKCanvasView>().Single();
+                Assert.NotNull(canvas.Shown);
+                using (var bitmap = SKBitmap.FromImage(canvas.Shown))
+                {
+                    Assert.Equal(buildings[row].Colors.Accent.ToSKColor(), bitmap.GetPixel(bitmap.Width - 1, bitmap.Height - 1));
+                    Assert.Equal(buildings[row].Colors.ExtraDarkAccent.ToSKColor(), bitmap.GetPixel(1, 1));
+                }
+            }
+            Assert.False(File.Exists(ExceptionService.FilePath));
         }
 
         [Fact]

@@ -24,6 +24,7 @@ namespace Phone
         List<Page> shown = new List<Page>();
         Page mainPage;
         readonly Queue<bool> answers = new Queue<bool>();
+        readonly Dictionary<ListView, List<object>> paintedRows = new Dictionary<ListView, List<object>>();
         long fingers;
         static Phone current;
 
@@ -36,6 +37,7 @@ namespace Phone
             Device.Info = new PhoneDeviceInfo();
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
             DependencyService.Register<FENRATRA.IWakeLockService, PhoneWakeLock>();
+            DependencyService.Register<FENRATRA.IViewLocationFetcher, PhoneViewLocationFetcher>();
             // One phone answers the alerts: a new one (a test's) takes over from the last.
             if (current != null)
                 MessagingCenter.Unsubscribe<Page, AlertArguments>(current, Page.AlertSignalName);
@@ -112,7 +114,7 @@ namespace Phone
             for (var round = 0; round < 20; round++)
             {
                 mainThread.RunUntilIdle(TimeSpan.FromMinutes(2));
-                if (!Refresh())
+                if (!Refresh() && !PaintRows())
                     break;
             }
         }
@@ -149,8 +151,40 @@ namespace Phone
                 // The renderers paint a canvas when its page comes on screen.
                 foreach (var canvas in Views(page).OfType<SkiaSharp.Views.Forms.SKCanvasView>())
                     canvas.InvalidateSurface();
+                foreach (var list in Views(page).OfType<ListView>())
+                    paintedRows.Remove(list);
             }
             return true;
+        }
+
+        /// <summary>
+        /// Lays out the rows on screen of the shown page's lists, at the list's width and its row
+        /// height, and paints their canvases, as the renderers do when a list is shown or its items
+        /// change; true when it painted.
+        /// </summary>
+        bool PaintRows()
+        {
+            var painted = false;
+            foreach (var list in Views(ShownPage).OfType<ListView>())
+            {
+                var items = Items(list).Cast<object>().ToList();
+                if (list.Width <= 0 || (paintedRows.TryGetValue(list, out var last) && last.SequenceEqual(items)))
+                    continue;
+                paintedRows[list] = items;
+                painted = true;
+                var top = 0.0;
+                for (var row = 0; row < items.Count && top < list.Height; row++)
+                {
+                    var view = ((ViewCell)list.TemplatedItems[row]).View;
+                    Enable(view);
+                    var height = list.RowHeight > 0 ? list.RowHeight : view.Measure(list.Width, double.PositiveInfinity).Request.Height;
+                    view.Layout(new Rectangle(0, 0, list.Width, height));
+                    foreach (var canvas in Views(view).OfType<SkiaSharp.Views.Forms.SKCanvasView>())
+                        canvas.InvalidateSurface();
+                    top += height;
+                }
+            }
+            return painted;
         }
 
         static string Title(Page page) => string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title;

@@ -1,9 +1,10 @@
 // Stand-in for the phone that hosts the app (an Android phone) and its Xamarin.Forms platform:
 // the main thread, a ticker that is off (so animations end at once), sizes for the views, the
-// system resources and the wake lock. It does what the phone does for the app, and no more.
+// system resources, the wake lock and where a view is on the screen. It does what the phone does for the app, and no more.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -168,5 +169,30 @@ namespace Phone
         public static bool Held { get; set; }
 
         public void WakeLock() => Held = true;
+    }
+
+    /// <summary>
+    /// Where a view is on the phone's screen, in the screen's units: its laid-out bounds added to
+    /// those of its parents, a list row's place in its list included (the rows above it).
+    /// </summary>
+    public class PhoneViewLocationFetcher : IViewLocationFetcher
+    {
+        public Point GetCoordinates(VisualElement view)
+        {
+            double x = 0, y = 0;
+            for (Element element = view; element != null; element = element.Parent)
+            {
+                if (element is VisualElement visual)
+                {
+                    x += visual.X;
+                    y += visual.Y;
+                }
+                else if (element is Cell cell && cell.Parent is ListView list)
+                {
+                    y += list.TemplatedItems.TakeWhile(row => row != cell).Sum(row => ((ViewCell)row).View.Height);
+                }
+            }
+            return new Point(x, y);
+        }
     }
 }

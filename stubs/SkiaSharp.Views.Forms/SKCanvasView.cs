@@ -1,6 +1,7 @@
 // Stand-in for SkiaSharp.Views.Forms, which no registry serves here: only what the app calls.
 // InvalidateSurface paints for real: it makes an SKSurface of the view's laid-out size (else its
-// requested size) and raises PaintSurface on it, as the renderer does on a phone.
+// requested size) and raises PaintSurface on it, as the renderer does on a phone; the view then
+// shows what was painted.
 using System;
 using Xamarin.Forms;
 
@@ -22,6 +23,9 @@ namespace SkiaSharp.Views.Forms
     {
         public event EventHandler<SKPaintSurfaceEventArgs> PaintSurface;
 
+        /// <summary>What the view shows on the screen: the pixels of its last paint.</summary>
+        public SKImage Shown { get; private set; }
+
         public void InvalidateSurface()
         {
             var width = (int)(Width > 0 ? Width : WidthRequest);
@@ -32,6 +36,8 @@ namespace SkiaSharp.Views.Forms
             using (var surface = SKSurface.Create(info))
             {
                 PaintSurface?.Invoke(this, new SKPaintSurfaceEventArgs(surface, info));
+                Shown?.Dispose();
+                Shown = surface.Snapshot();
             }
         }
     }
