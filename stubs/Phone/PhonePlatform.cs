@@ -1,6 +1,7 @@
 // Stand-in for the phone that hosts the app (an Android phone) and its Xamarin.Forms platform:
 // the main thread, a ticker that is off (so animations end at once), sizes for the views, the
-// system resources, the wake lock and where a view is on the screen. It does what the phone does for the app, and no more.
+// system resources, the wake lock and where a view is on the screen. It does what the phone does
+// for the app, and no more.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
