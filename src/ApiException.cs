@@ -50,35 +50,43 @@ namespace FENRATRA
             // messages.
             var errorObjectWithModelState = new { Message = "", ModelState = new Dictionary<string, string[]>() };
 
-            var serializedError = JsonConvert.DeserializeAnonymousType(apiError, errorObjectWithModelState);
-
             ApiException ex = new ApiException(response);
 
-            if (serializedError?.ModelState != null)
+            try
             {
+                var serializedError = JsonConvert.DeserializeAnonymousType(apiError, errorObjectWithModelState);
 
-                // One entry per field, with its messages joined, for example ["a","b"] becomes "a.
-                // b".
-                var errors = from kvp in serializedError.ModelState select string.Join(". ", kvp.Value);
-                for (int i = 0; i < errors.Count(); i++)
-                    ex.Data.Add(i, errors.ElementAt(i));
-               
-            }
-            else
-            {
-                // Without a ModelState the body is read as a flat string map; other shapes make
-                // this throw.
-                var errors = JsonConvert.DeserializeObject<Dictionary<string, string>>(apiError);
-
-                if (errors != null)
+                if (serializedError?.ModelState != null)
                 {
-                    foreach (var pair in errors)
-                    {
-                        ex.Data.Add(pair.Key, pair.Value);
-                    }
+
+                    // One entry per field, with its messages joined, for example ["a","b"] becomes "a.
+                    // b".
+                    var errors = from kvp in serializedError.ModelState select string.Join(". ", kvp.Value);
+                    for (int i = 0; i < errors.Count(); i++)
+                        ex.Data.Add(i, errors.ElementAt(i));
+               
                 }
+                else
+                {
+                    // Without a ModelState the body is read as a flat string map.
+                    var errors = JsonConvert.DeserializeObject<Dictionary<string, string>>(apiError);
+
+                    if (errors != null)
+                    {
+                        foreach (var pair in errors)
+                        {
+                            ex.Data.Add(pair.Key, pair.Value);
+                        }
+                    }
               
 
+                }
+            }
+            catch (JsonException)
+            {
+                // A body that is not JSON of these shapes, such as a server error page, leaves
+                // the status text as the one error.
+                ex.Data.Add(0, response.ReasonPhrase);
             }
 
             return ex;

@@ -126,8 +126,13 @@ namespace FENRATRA
                         client.DefaultRequestHeaders.Add("Authorization", "bearer " + Common.token);
                         client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/x-www-form-urlencoded"));
 
-                        //Save Exception Log
-                        var json = JsonConvert.SerializeObject(ToSyncException());
+                        //Save Exception Log; with no log, or an empty one, there is nothing to send
+                        var exceptionModel = ToSyncException();
+                        if (string.IsNullOrEmpty(exceptionModel.ErrorString))
+                        {
+                            return responseData;
+                        }
+                        var json = JsonConvert.SerializeObject(exceptionModel);
                         var content = new StringContent(json, Encoding.UTF8, "application/json");
                         // The log file has already been deleted by this point, so a failed post
                         // loses that entry.

@@ -93,6 +93,10 @@ namespace FENRATRA.Tests
             new LoginService().RedirectToLoginPage();
             session.Phone.Do(() => { });
             Assert.Contains("txtUserName: " + User, session.Run("show"));
+
+            // A failure answered with a page that is not JSON still comes back as the API's error.
+            var page = new System.Net.Http.HttpResponseMessage(System.Net.HttpStatusCode.BadGateway) { Content = new System.Net.Http.StringContent("<html><body>Bad Gateway</body></html>") };
+            Assert.Equal(new[] { "Bad Gateway" }, ApiExceptioService.CreateApiException(page).Errors);
         }
 
         [Fact]
@@ -111,6 +115,11 @@ namespace FENRATRA.Tests
             session.Phone.Open(() => new App { MainPage = new NavigationPage(new ProjectPage()) });
             session.Run("select lstProjects 1");
             Assert.Equal("Buildings", session.Phone.ShownPage.Title);
+
+            var url = Environment.GetEnvironmentVariable("FENRATRA_API_URL");
+            AppSession.WithServerPath("Path_GetProjects", url + "/api/Project/Missing", () =>
+                printed = session.Run("back"));
+            Assert.Contains("ALERT Error: Oop's something went wrong while loading projects, please try again!", printed);
         }
 
         [Fact]

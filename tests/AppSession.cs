@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using FENRATRA.Helpers;
 using FENRATRA.Models;
 using FENRATRA.Views;
@@ -78,6 +79,22 @@ namespace FENRATRA.Tests
             foreach (var command in commands)
                 Phone.Run(command);
             return output.ToString().Substring(from);
+        }
+
+        /// <summary>Runs the action with one of the app's server addresses (ServerDetailService) set to path.</summary>
+        public static void WithServerPath(string name, string path, Action action)
+        {
+            var field = typeof(ServerDetailService).GetField(name, BindingFlags.NonPublic | BindingFlags.Static);
+            var old = field.GetValue(null);
+            field.SetValue(null, path);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                field.SetValue(null, old);
+            }
         }
 
         /// <summary>What the API printed while the action ran.</summary>

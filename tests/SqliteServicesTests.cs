@@ -70,6 +70,7 @@ namespace FENRATRA.Tests
             Assert.Equal(1, database.Table<CredentialModel>().Count());
             Assert.Equal("b@example.com", credential.UserName);
             Assert.False(credential.RememberMe);
+            Assert.Null(credential.Password);
             credentials.RemoveCredential();
             Assert.Null(credentials.GetCredentials());
 

@@ -70,9 +70,8 @@ namespace FENRATRA.Tests
             Assert.StartsWith("STORED 1 images of building " + serverId + ": ", lines[3]);
             Assert.Equal("SYNCED building " + serverId + " with 4 images", lines[4]);
             Assert.Contains("SYNCED building", lines[5]);
-            // The sync ends by sending the error log, empty here.
-            Assert.StartsWith("STORED error report ", lines[6]);
-            Assert.Equal(7, lines.Length);
+            // The sync ends by sending the error log; with none, nothing is sent.
+            Assert.Equal(6, lines.Length);
             Assert.Equal("10 m", (string)AppSession.Api.Buildings[int.Parse(serverId) + 1]["Length"]);
 
             Assert.Contains("ALERT Success: All buildings saved on server successfully.", printed);
@@ -83,6 +82,10 @@ namespace FENRATRA.Tests
             Assert.True(Phone.PhoneWakeLock.Held);
             Assert.Empty(new CrackImageDataAccessService().GetCrackImageDBModelsByAutoId(surveyed.AutoId));
             Assert.DoesNotContain(files, File.Exists);
+
+            string sent = null;
+            session.Phone.Do(async () => sent = await new AppLevelService().InsertDataToSharepoint(new FenratraAppBuildingModel { Title = "ZALNERIO" }));
+            Assert.Equal("Error", sent);
         }
 
         [Fact]
@@ -149,6 +152,10 @@ namespace FENRATRA.Tests
             var building = Assert.Single(buildings.Item1);
             Assert.Equal(("R1", "Flyover pier 4", 2), (building.BuildingId, building.Address, building.ProjectId));
             Assert.Equal(Newtonsoft.Json.JsonConvert.DeserializeObject<BuildingModel>(added).Id, building.Id);
+
+            AppSession.WithServerPath("Path_GetBuildings", Environment.GetEnvironmentVariable("FENRATRA_API_URL") + "/api/Building/Missing", () =>
+                session.Phone.Do(async () => buildings = await service.GetBuildingDataAsync(2)));
+            Assert.True(buildings.Item2);
 
             Common.token = "expired";
             session.Phone.Do(async () => buildings = await service.GetBuildingDataAsync(2));

@@ -104,7 +104,7 @@ namespace FENRATRA.Services
             }
         }
 
-        public async Task InsertDataToSharepoint(FenratraAppBuildingModel buildingModel)
+        public async Task<string> InsertDataToSharepoint(FenratraAppBuildingModel buildingModel)
         {
             var result = "Error";
             try
@@ -144,6 +144,7 @@ namespace FENRATRA.Services
             {
                 ExceptionService.ToLogUnhandledException(ex, "[AppLevelService/InsertDataToSharepoint()]");
             }
+            return result;
         }
 
 

@@ -48,6 +48,10 @@ namespace FENRATRA.Services
                             loginService.RedirectToLoginPage();
                             isErrorInService = true;
                         }
+                        else
+                        {
+                            isErrorInService = true;
+                        }
                     }
                 }
                 else

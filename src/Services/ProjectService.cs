@@ -41,6 +41,10 @@ namespace FENRATRA.Services
                             loginService.RedirectToLoginPage();
                             isErrorInService = true;
                         }
+                        else
+                        {
+                            isErrorInService = true;
+                        }
                     }
                 }
                 else

@@ -40,11 +40,10 @@ namespace FENRATRA.SqliteServices
 
         public void SaveBuildingDBModel(BuildingDBModel buildingDBModel)
         {   
-            // The lookup takes and releases the lock on its own. Another thread could insert the
-            // same AutoId before the lock below is taken.
-            var buildingInDB = GetBuildingByAutoId(buildingDBModel.AutoId);
             lock (collisionLock)
             {
+                // Looked up under the lock, so no other thread can insert the same AutoId between.
+                var buildingInDB = GetBuildingByAutoId(buildingDBModel.AutoId);
                 // Update matches on the model's primary key. Insert is used only when no row with
                 // this AutoId exists.
                 if (buildingInDB != null)

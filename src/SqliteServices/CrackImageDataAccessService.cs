@@ -46,9 +46,9 @@ namespace FENRATRA.SqliteServices
                 IsSync = model.IsSync,
                 ImageId = model.ImageId
             };
-            var crackImageInDB = GetCrackImageById(crackImageDBModel.AutoId, crackImageDBModel.Id);
             lock (collisionLock)
             {
+                var crackImageInDB = GetCrackImageById(crackImageDBModel.AutoId, crackImageDBModel.Id);
                 if (crackImageInDB != null)
                 {
                     // When the row already exists, the stored ImageId wins over the one passed in,
@@ -120,9 +120,8 @@ namespace FENRATRA.SqliteServices
         {
             lock (collisionLock)
             {
-                // Every row matched has the same AutoId, so the ordering does not pick the newest
-                // image. Which row is returned depends on the order the table gives back.
-                return database.Table<CrackImageDBModel>().Where(y => y.AutoId == autoid).OrderBy(x => x.AutoId).LastOrDefault();
+                // ImageId counts up as rows are added, so the last by ImageId is the newest image.
+                return database.Table<CrackImageDBModel>().Where(y => y.AutoId == autoid).OrderBy(x => x.ImageId).LastOrDefault();
             }
         }
 

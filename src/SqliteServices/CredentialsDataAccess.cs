@@ -29,6 +29,7 @@ namespace FENRATRA.SqliteServices
 
         /// <summary>
         /// Overwrites the whole row. For example, passing null for token clears any stored token.
+        /// The password is kept only when rememberme is set, the one case that reads it back.
         /// </summary>
         public void RememberCredential(string un, string pass,string token,string expirydate,string role, bool rememberme)
         {
@@ -36,15 +37,15 @@ namespace FENRATRA.SqliteServices
             {
                 Id = 1,
                 UserName = un,
-                Password = pass,
+                Password = rememberme ? pass : null,
                 token= token,
                 expirydate= expirydate,
                 Role=role,
                 RememberMe = rememberme
             };
-            var modelInDB = GetCredentials();
             lock (collisionLock)
             {
+                var modelInDB = GetCredentials();
                 if (modelInDB != null)
                 {
                     // Update replaces every column of row 1 with this model's values.
@@ -70,7 +71,7 @@ namespace FENRATRA.SqliteServices
         }
         /// <summary>
         /// Same single-row write as RememberCredential, but RememberMe is left at its default value
-        /// in the model, so any stored value is overwritten.
+        /// in the model, so any stored value is overwritten, and the password is not kept.
         /// </summary>
         public void RemoveToken(string un,string pass ,string token, string expirydate, string role)
         {
@@ -78,14 +79,14 @@ namespace FENRATRA.SqliteServices
             {
                 Id = 1,
                 UserName = un,
-                Password = pass,
+                Password = null,
                 token = token,
                 expirydate = expirydate,
                 Role = role
             };
-            var modelInDB = GetCredentials();
             lock (collisionLock)
             {
+                var modelInDB = GetCredentials();
                 if (modelInDB != null)
                 {
                     database.Update(model);

@@ -31,11 +31,10 @@ namespace FENRATRA.SqliteServices
         {
             // The conversion supplies the Id that decides between update and insert.
             var projectDBModel = SqliteModelHelper.ConvertToProjectDBModel(model);
-            // Checked before taking the lock, so two concurrent saves of a new Id can both reach
-            // Insert.
-            var projectInDB = GetProjectById(projectDBModel.Id);
             lock (collisionLock)
             {
+                // Checked under the lock, so two concurrent saves of a new Id cannot both insert.
+                var projectInDB = GetProjectById(projectDBModel.Id);
                 if (projectInDB != null)
                 {
                     database.Update(projectDBModel);

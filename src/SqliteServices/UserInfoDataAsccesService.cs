@@ -44,9 +44,9 @@ namespace FENRATRA.SqliteServices
                 Email = email,
                 UserId = userid,
             };
-            var modelInDB = GetCredentials();
             lock (collisionLock)
             {
+                var modelInDB = GetCredentials();
                 if (modelInDB != null)
                 {
                     database.Update(model);

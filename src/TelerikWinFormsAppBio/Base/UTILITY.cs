@@ -70,9 +70,9 @@ namespace TelerikWinFormsAppBio.Base
             form.AcceptButton = buttonOk;
             form.CancelButton = buttonCancel;
 
-            // The form is never disposed here, so each call leaves its controls to the finalizer.
             DialogResult dialogResult = form.ShowDialog();
             value = textBox.Text;
+            form.Dispose();
             return dialogResult;
         }
 
