@@ -59,11 +59,11 @@ namespace FENRATRA.Tests
             Phone.Open(() => new App { MainPage = new NavigationPage(new BuildingPage(new ProjectModel { Id = projectId, ProjectName = "Metro Line 3" })) });
         }
 
-        /// <summary>A picture for the phone's camera: a 1200 x 1200 light grey JPEG.</summary>
-        public string Picture()
+        /// <summary>A picture for the phone's camera: a light grey JPEG, 1200 x 1200 unless told.</summary>
+        public string Picture(int size = 1200)
         {
-            var path = Path.Combine(DataFolder, "crack.jpg");
-            using (var bitmap = new SKBitmap(1200, 1200))
+            var path = Path.Combine(DataFolder, "crack" + size + ".jpg");
+            using (var bitmap = new SKBitmap(size, size))
             using (var canvas = new SKCanvas(bitmap))
             {
                 canvas.Clear(SKColors.LightGray);

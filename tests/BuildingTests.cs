@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using FENRATRA.Models;
 using FENRATRA.Services;
 using FENRATRA.SqliteServices;
@@ -53,6 +54,11 @@ namespace FENRATRA.Tests
             var pixel = bitmap.GetPixel(x, y);
             return pixel.Blue > 150 && pixel.Red < 100;
         }
+
+        /// <summary>Who listens for changes of the display (DeviceDisplay.MainDisplayInfoChanged).</summary>
+        static object[] DisplayListeners() =>
+            ((Delegate)typeof(Xamarin.Essentials.DeviceDisplay).GetField("MainDisplayInfoChanged", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+                ?.GetInvocationList().Select(handler => handler.Target).ToArray() ?? new object[0];
 
         static bool IsRed(SKBitmap bitmap, int x, int y)
         {
@@ -196,6 +202,7 @@ namespace FENRATRA.Tests
             {
                 Assert.True(IsBlue(saved, 333, 333));
                 Assert.False(IsBlue(saved, 833, 333));
+                Assert.False(IsBlue(saved, 3, 3));
             }
             session.Run("tap btnFabSave");
             Assert.Equal(2, new CrackImageDataAccessService().GetCrackImageDBModelsByAutoId(building.AutoId).Count);
@@ -204,6 +211,37 @@ namespace FENRATRA.Tests
             session.Run("back", "select lstBuildings 0", "tab 2");
             TakePhoto(session, "third");
             Assert.True(File.Exists(FaultImages + building.AutoId + "_B7_3.jpg"));
+        }
+
+        [Fact]
+        public void CrackPhotoPageStaysOnAFailedSaveIgnoresACancelledTouchAndUndoesOnlyTheNewPhoto()
+        {
+            var session = OpenSurvey(out var building);
+            var printed = session.Run("tap btnTakeImages", "tap btnFabSave");
+            Assert.Contains("ALERT Error: Oop's something went wrong while saving image, please try again!", printed);
+            var page = Assert.IsType<CrackHighlighterPage>(session.Phone.ShownPage);
+            Assert.Empty(Common.crackImageModels);
+
+            session.Run("photo " + session.Picture(), "tap payment_snapshot", "draw gridCanvas 50 50 150 150");
+            var grid = session.Phone.Find<View>("gridCanvas");
+            var touch = grid.Effects.OfType<TouchTracking.TouchEffect>().Single();
+            session.Phone.Do(() =>
+            {
+                touch.OnTouchAction(grid, new TouchTracking.TouchActionEventArgs(99, TouchTracking.TouchActionType.Pressed, new Point(250, 250), true));
+                touch.OnTouchAction(grid, new TouchTracking.TouchActionEventArgs(99, TouchTracking.TouchActionType.Cancelled, new Point(250, 250), false));
+            });
+            using (var shown = SKBitmap.FromImage(session.Phone.Find<SKCanvasView>("canvasView").Shown))
+                Assert.False(IsBlue(shown, 200, 200));
+
+            // A smaller second photo, then undo: the canvas keeps that photo, at the canvas's size.
+            printed = session.Run("photo " + session.Picture(300), "tap payment_snapshot", "tap btnFabClear", "type txtCpation small", "tap btnFabSave");
+            Assert.Contains("ALERT Success: Hurray, image saved successfully.", printed);
+            using (var saved = SKBitmap.Decode(FaultImages + building.AutoId + "_B7_1.jpg"))
+            {
+                Assert.Equal((360, 360), (saved.Width, saved.Height));
+                Assert.True(saved.GetPixel(180, 180).Red > 150);
+            }
+            Assert.DoesNotContain(page, DisplayListeners());
         }
 
         [Fact]
@@ -242,14 +280,20 @@ namespace FENRATRA.Tests
                 ThumbnailShortFileName = "thumb_" + stored.ShortFileName, ThumbnailFileName = FaultImages + "thumb_" + stored.ShortFileName
             };
             Common.crackImageModels.Single().ThumbnailFileName = model.ThumbnailFileName;
-            session.Phone.Do(() => session.Phone.ShownPage.Navigation.PushAsync(new FaultImageEditorDeletePage(model)));
-            var printed = session.Run("show", "draw gridCanvas 50 50 150 150", "type txtCpation wider crack", "tap btnSave");
+            var editor = new FaultImageEditorDeletePage(model);
+            session.Phone.Do(() => session.Phone.ShownPage.Navigation.PushAsync(editor));
+            var printed = session.Run("show", "draw gridCanvas 50 50 150 150", "draw gridCanvas 200 50 300 150", "tap btnClear", "type txtCpation wider crack", "tap btnSave");
             Assert.Contains("lblCaption: Caption_1:", printed);
             Assert.Contains("ALERT Success: Image details saved in local database", printed);
             Assert.Equal("wider crack", new CrackImageDataAccessService().GetCrackImageById(building.AutoId, 1).Caption);
             Assert.Equal("wider crack", Common.crackImageModels.Single().Caption);
             using (var edited = SKBitmap.Decode(stored.FileName))
+            {
                 Assert.True(IsRed(edited, 333, 333));
+                Assert.False(IsRed(edited, 833, 333));
+                Assert.False(IsRed(edited, 3, 3));
+            }
+            Assert.DoesNotContain(editor, DisplayListeners());
             using (var thumbnail = SKBitmap.Decode(model.ThumbnailFileName))
                 Assert.Equal((80, 80), (thumbnail.Width, thumbnail.Height));
 

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using TouchTracking;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -83,7 +84,7 @@ namespace FENRATRA.Views
 			try
 			{
 				// Portrait is locked so the square canvas, which is sized from the screen width,
-				// keeps matching the display. The lock is released in OnDisappearing.
+				// keeps matching the display. The lock and the handler are released in OnDisappearing.
 				Plugin.DeviceOrientation.CrossDeviceOrientation.Current.LockOrientation(Plugin.DeviceOrientation.Abstractions.DeviceOrientations.Portrait);
 				var mainDisplayInfo = DeviceDisplay.MainDisplayInfo;
 				var width = mainDisplayInfo.Width;
@@ -101,6 +102,7 @@ namespace FENRATRA.Views
 			try
 			{
 				Plugin.DeviceOrientation.CrossDeviceOrientation.Current.UnlockOrientation();
+				DeviceDisplay.MainDisplayInfoChanged -= OnMainDisplayInfoChanged;
 			}
 			catch (Exception)
 			{
@@ -163,6 +165,7 @@ namespace FENRATRA.Views
 					if (selectedFileStream != null)
 					{
 						saveBitmap = BitmapExtensions.LoadBitmapResource(selectedFileStream);
+						selectedFileStream.Dispose();
 						SaveBitmapToArray();
 						Device.BeginInvokeOnMainThread(() =>
 						{
@@ -174,8 +177,8 @@ namespace FENRATRA.Views
 				else if (saveBitmap.Width < info.Width || saveBitmap.Height < info.Height)
 				{
 					// This replaces a bitmap that is smaller than the canvas with a freshly
-					// created SKBitmap, drawing the old image into it at canvas size.
-					SKBitmap sKBitmap = new SKBitmap();
+					// created SKBitmap of the canvas's size, drawing the old image into it.
+					SKBitmap sKBitmap = new SKBitmap(info.Width, info.Height);
 
 					using (SKCanvas canvas2 = new SKCanvas(sKBitmap))
 					{
@@ -232,10 +235,11 @@ namespace FENRATRA.Views
 						}
 						break;
 					case TouchActionType.Cancelled:
+						// A cancelled touch draws no arrow; the canvas is only repainted.
 						if (inProgressPaths.ContainsKey(args.Id))
 						{
 							inProgressPaths.Remove(args.Id);
-							UpdateBitmap();
+							canvasView.InvalidateSurface();
 						}
 						break;
 				}
@@ -424,9 +428,9 @@ namespace FENRATRA.Views
 				{
 					saveBitmap = lstSKBitmap[0].Copy();
 				}
-				// The points were just reset to zero, so this draws a zero-length line at the
-				// origin and then repaints the canvas.
-				UpdateBitmap();
+				// Only repaints: the points were just reset, and drawing with them would mark the
+				// origin.
+				canvasView.InvalidateSurface();
 			}
 			catch (Exception ex)
 			{
@@ -436,16 +440,16 @@ namespace FENRATRA.Views
 
 		private async void OnSaveButtonClicked(object sender, EventArgs e)
 		{
+			bool saved = false;
 			try
 			{
-				GetPermission("Storage");
+				await GetPermission("Storage");
 				var status = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Storage);
 
 				if (status != PermissionStatus.Granted)
 				{
 					await DisplayAlert("Error", "Can not save images without storage permission access.", "OK");
-					// This early return still runs the finally block, so the page closes even when
-					// the save is refused.
+					// The page stays open, so the drawing is kept.
 					return;
 				}
 				actInd.IsVisible = true;
@@ -460,9 +464,9 @@ namespace FENRATRA.Views
 				crackImageModel.Caption = txtCpation.Text;
 				crackImageModel.IsSync = false;
 				UpdateDateTimeToBitmap();
-				SKImage image = SKImage.FromBitmap(saveBitmap);
-				SKData encoded = image.Encode();
-				Stream storageimg = encoded.AsStream();
+				using SKImage image = SKImage.FromBitmap(saveBitmap);
+				using SKData encoded = image.Encode();
+				using Stream storageimg = encoded.AsStream();
 				var ImageFolder = "/storage/emulated/0/FENRATRA/FaultImages";
 				String filename = "";
 				
@@ -481,24 +485,24 @@ namespace FENRATRA.Views
 				filename = ImageFolder + "/" + ImageName;
 				crackImageModel.FileName = filename;
 				crackImageModel.ShortFileName = ImageName;
-				// The record is queued for later sync before the file is written. If the write
-				// then throws, the entry stays in the list.
-				Common.crackImageModels.Add(crackImageModel);
-				// OpenOrCreate does not truncate the file. If an existing file of the same name is
-				// longer, its trailing bytes are left after the new image.
-				using (FileStream fileStream = new FileStream(filename, FileMode.OpenOrCreate, FileAccess.Write))
+				// Create replaces a file of the same name whole.
+				using (FileStream fileStream = new FileStream(filename, FileMode.Create, FileAccess.Write))
 				{
 					storageimg.Position = 0;
 					storageimg.CopyTo(fileStream);
 				}
+				// The record is queued for later sync only once its file is written.
+				Common.crackImageModels.Add(crackImageModel);
 
 				ClearGC();
 
 				await DisplayAlert("Success", "Hurray, image saved successfully.", "OK");
+				saved = true;
 			}
 			catch (Exception ex)
 			{
 				ExceptionService.ToLogUnhandledException(ex, "[CrackHighlighterPage/OnSaveButtonClicked()]");
+				await DisplayAlert("Error", "Oop's something went wrong while saving image, please try again!", "OK");
 			}
 			finally
 			{
@@ -506,8 +510,12 @@ namespace FENRATRA.Views
 				actInd.IsRunning = false;
 				actInd.IsEnabled = false;
 				btnFabSave.IsEnabled = true;
-				// The page is always popped, whether the save succeeds, fails, or throws.
-				await Navigation.PopAsync();
+				// The page closes once the image is saved; on a failure it stays open with the
+				// drawing.
+				if (saved)
+				{
+					await Navigation.PopAsync();
+				}
 			}
 		}
 		private async void CameraButton_Clicked(object sender, EventArgs e)
@@ -534,12 +542,14 @@ namespace FENRATRA.Views
 				{
 					actInd.IsVisible = true;
 					actInd.IsRunning = true;
-					// The old photo, bitmap and paths are cleared before capture, so the next
-					// paint decodes the new stream. A cancelled capture leaves the canvas empty.
+					// The old photo, bitmap, paths and undo snapshots are cleared before capture, so
+					// the next paint decodes the new stream. A cancelled capture leaves the canvas
+					// empty.
 					selectedFileStream = null;
 					saveBitmap = null;
 					completedPaths.Clear();
 					inProgressPaths.Clear();
+					lstSKBitmap.Clear();
 					StoreCameraMediaOptions StoreCameraMediaOptions = new StoreCameraMediaOptions
 					{
 						SaveToAlbum = false,
@@ -579,7 +589,7 @@ namespace FENRATRA.Views
 			actInd.IsVisible = false;
 			actInd.IsRunning = false;
 		}
-		private async void GetPermission(string permissionName)
+		private async Task GetPermission(string permissionName)
 		{
 			// The busy flag stops overlapping permission checks. The constructor calls this twice
 			// in a row, so the Camera call returns at once while the Storage check is still

@@ -86,7 +86,8 @@ namespace FENRATRA.Views
                 var width = mainDisplayInfo.Width;
                 var density = mainDisplayInfo.Density;
                 SetCanvasHeight(width, density);
-                // Recomputes the square size whenever the display metrics change.
+                // Recomputes the square size whenever the display metrics change, until the page
+                // disappears.
                 DeviceDisplay.MainDisplayInfoChanged += OnMainDisplayInfoChanged;
             }
             catch (Exception e)
@@ -100,6 +101,7 @@ namespace FENRATRA.Views
             try
             {
                 CrossDeviceOrientation.Current.UnlockOrientation();
+                DeviceDisplay.MainDisplayInfoChanged -= OnMainDisplayInfoChanged;
             }
             catch (Exception e)
             {
@@ -242,13 +244,13 @@ namespace FENRATRA.Views
                             SaveBitmapToArray();
                         }
                         break;
-                    // A cancelled touch records no end point. UpdateBitmap then draws using the
-                    // previous end point.
+                    // A cancelled touch records no end point, so it draws no arrow; the canvas is only
+                    // repainted.
                     case TouchActionType.Cancelled:
                         if (inProgressPaths.ContainsKey(args.Id))
                         {
                             inProgressPaths.Remove(args.Id);
-                            UpdateBitmap();
+                            canvasView.InvalidateSurface();
                         }
                         break;
 
@@ -376,25 +378,25 @@ namespace FENRATRA.Views
                 Thumbnailfilename = ImageFolder + "/" + imageModel.ThumbnailShortFileName;
                 // The full image is re-encoded from the edited bitmap, so the saved file includes
                 // the arrows.
-                var image = SKImage.FromBitmap(saveBitmap);
-                var encoded = image.Encode();
-                var stream = encoded.AsStream();
+                using var image = SKImage.FromBitmap(saveBitmap);
+                using var encoded = image.Encode();
+                using var stream = encoded.AsStream();
                 int desiredWidth = 80;
-                SKCodec codec = SKCodec.Create(stream);
+                using SKCodec codec = SKCodec.Create(stream);
                 SKImageInfo info = codec.Info;
                 // The codec decodes at the supported scale closest to 80 pixels wide. The exact
                 // resize happens below.
                 SKSizeI supportedScale = codec.GetScaledDimensions((float)desiredWidth / info.Width);
                 SKImageInfo nearest = new SKImageInfo(supportedScale.Width, supportedScale.Height);
-                SKBitmap bmp = SKBitmap.Decode(codec, nearest);  // Decode with the nearest uncorrected to our needs.
+                using SKBitmap decoded = SKBitmap.Decode(codec, nearest);  // Decode with the nearest uncorrected to our needs.
                 float realScale = (float)info.Height / info.Width;
                 // The height keeps the source aspect ratio. For example, 4000×3000 gives an 80×60
                 // thumbnail, and a square image gives 80×80.
                 SKImageInfo desired = new SKImageInfo(desiredWidth, (int)(realScale * desiredWidth));
-                bmp = bmp.Resize(desired, SKFilterQuality.Medium);  // At this point padding may be applied to bmp
-                SKImage imageThumbnail = SKImage.FromBitmap(bmp);
-                var encodedThumbnail = imageThumbnail.Encode();
-                var streamThumbnail = encodedThumbnail.AsStream();
+                using SKBitmap bmp = decoded.Resize(desired, SKFilterQuality.Medium);  // At this point padding may be applied to bmp
+                using SKImage imageThumbnail = SKImage.FromBitmap(bmp);
+                using var encodedThumbnail = imageThumbnail.Encode();
+                using var streamThumbnail = encodedThumbnail.AsStream();
                 // Existing files are deleted first so the new encodings fully replace them.
                 if (File.Exists(filename))
                 {
@@ -576,9 +578,9 @@ namespace FENRATRA.Views
                 {
                     saveBitmap = lstSKBitmap[0].Copy();
                 }
-                // The stroke points were just reset to zero, so this repaints the restored bitmap
-                // on the canvas.
-                UpdateBitmap();
+                // Only repaints the restored bitmap: drawing with the stroke points just reset to
+                // zero would mark the origin.
+                canvasView.InvalidateSurface();
             }
             catch (Exception e)
             {

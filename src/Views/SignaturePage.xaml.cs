@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 
 using SignaturePad.Forms;
 
@@ -47,9 +48,8 @@ namespace FENRATRA.Views
         {
             try
             {
-                // GetPermission is not awaited, so the check below sees the status as it is now,
-                // without waiting for any request it starts.
-                GetPermission("Storage");
+                // Waits for any request GetPermission starts before the status is checked.
+                await GetPermission("Storage");
 
                 var status = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Storage);
                 // Any status other than Granted, including Unknown, stops the save before a folder
@@ -61,7 +61,7 @@ namespace FENRATRA.Views
                 }
 
                 string ImageFolder = "/storage/emulated/0/FENRATRA/Signs/";
-                var signImage = await signatureView.GetImageStreamAsync(SignatureImageFormat.Png);
+                using var signImage = await signatureView.GetImageStreamAsync(SignatureImageFormat.Png);
 
                 string filename = "";
 
@@ -114,7 +114,7 @@ namespace FENRATRA.Views
             }
         }
 
-        private async void GetPermission(string permissionName)
+        private async Task GetPermission(string permissionName)
         {
             // A call made while another is running returns at once, with no check and no request.
             if (busy)
