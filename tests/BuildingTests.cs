@@ -55,6 +55,16 @@ namespace FENRATRA.Tests
             return pixel.Blue > 150 && pixel.Red < 100;
         }
 
+        /// <summary>Runs the commands while another connection holds the app's database locked.</summary>
+        static string RunWithDatabaseLocked(AppSession session, params string[] commands)
+        {
+            using (var other = new SQLite.SQLiteConnection(Path.Combine(session.DataFolder, "FENRATRA.db3")))
+            {
+                other.Execute("BEGIN EXCLUSIVE");
+                return session.Run(commands);
+            }
+        }
+
         /// <summary>Who listens for changes of the display (DeviceDisplay.MainDisplayInfoChanged).</summary>
         static object[] DisplayListeners() =>
             ((Delegate)typeof(Xamarin.Essentials.DeviceDisplay).GetField("MainDisplayInfoChanged", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
@@ -113,7 +123,11 @@ namespace FENRATRA.Tests
             printed = session.Run("type txtAddress 12 Hill Road", "tap btnAddBuilding");
             Assert.Contains("ALERT Error: Space are not allowed in building id, Please try again.", printed);
 
-            printed = session.Run("type txtBuildingId B7", "date dpDateOfSurvey 2026-11-30", "answer yes yes", "tap btnAddBuilding", "show");
+            printed = RunWithDatabaseLocked(session, "type txtBuildingId B7", "answer yes", "tap btnAddBuilding", "show");
+            Assert.Contains("ALERT Error: Oop's something went wrong while adding building, please try again!", printed);
+            Assert.Contains("txtBuildingId: B7", printed);
+
+            printed = session.Run("date dpDateOfSurvey 2026-11-30", "answer yes yes", "tap btnAddBuilding", "show");
             Assert.Contains("ALERT Success: Building details added successfully! Do you want to add another building", printed);
             Assert.Contains("txtBuildingId: \n", printed.Replace("\r", ""));
             var stored = Assert.Single(new BuildingDataAccessService().GetBuildingsByProjectId(3));
@@ -153,6 +167,10 @@ namespace FENRATRA.Tests
 
             printed = session.Run("answer no", "tab 2", "tap btnFabSubmit");
             Assert.Contains("ALERT Confirm: Building details will be ready for sync", printed);
+            Assert.Equal("Photos and signatures", session.Phone.ShownPage.Title);
+            printed = RunWithDatabaseLocked(session, "tap btnFabSubmit");
+            Assert.Contains("ALERT Error: Oop's something went wrong! Please try again.", printed);
+            Assert.DoesNotContain("ALERT Success", printed);
             Assert.Equal("Photos and signatures", session.Phone.ShownPage.Title);
             printed = session.Run("tap btnFabSubmit", "show");
             Assert.Contains("ALERT Success: Building details saved and ready for sync to server.", printed);

@@ -129,7 +129,14 @@ namespace FENRATRA.Views
                 var dt = new DateTime(d.Year, d.Month, d.Day, t.Hour, t.Minute, t.Second);
                 model.DateOfSurvey = dt;
 
-                AddToLocalDB(model);
+                if (!AddToLocalDB(model))
+                {
+                    await DisplayAlert("Error", "Oop's something went wrong while adding building, please try again!", "OK");
+                    actInd.IsEnabled = false;
+                    actInd.IsRunning = false;
+                    btnAddBuilding.IsEnabled = true;
+                    return;
+                }
 
                 // Yes resets the form for another building in the same project, and No pops back
                 // to the previous page.
@@ -176,10 +183,10 @@ namespace FENRATRA.Views
         }
 
         /// <summary>
-        /// Any exception while saving is logged and swallowed here, so the caller still shows the
-        /// success prompt even when nothing was stored.
+        /// Any exception while saving is logged here; false tells the caller that nothing was
+        /// stored, so the form is kept.
         /// </summary>
-        private void AddToLocalDB(AddBuildingViewModel model)
+        private bool AddToLocalDB(AddBuildingViewModel model)
         {
             try
             {
@@ -202,10 +209,12 @@ namespace FENRATRA.Views
                 var buildingDBModel = SqliteModelHelper.ConvertToBuildingDBModel(buildingModel);
                 BuildingDataAccessService buildingDataAccessService = new BuildingDataAccessService();
                 buildingDataAccessService.SaveBuildingDBModel(buildingDBModel);
+                return true;
             }
             catch (Exception ex)
             {
                 ExceptionService.ToLogUnhandledException(ex, "[AddBuildingPage/AddToLocalDB]");
+                return false;
             }
         }
     }

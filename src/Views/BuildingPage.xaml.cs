@@ -193,6 +193,7 @@ namespace FENRATRA.Views
                     }
                     catch
                     {
+                        notSavedBuildings.Add(item.BuildingId);
                         ExceptionModel exceptionModel = new ExceptionModel();
                         string jsonString = Newtonsoft.Json.JsonConvert.SerializeObject(item);
                         exceptionModel.AppVersion = Common.AppVersion;
@@ -476,8 +477,8 @@ namespace FENRATRA.Views
                 canvas.Clear();
 
                 var coordinates = viewLocationFetcher.GetCoordinates(viewCell.View);
-                canvas.DrawRect(info.Rect, new SKPaint { Color = buildingModel.Colors.Accent.ToSKColor()
-                });
+                using (var paint = new SKPaint { Color = buildingModel.Colors.Accent.ToSKColor() })
+                    canvas.DrawRect(info.Rect, paint);
 
                 // This fixed offset shortens the top edges of the triangles. With a width of 400,
                 // the first triangle's top edge ends at 265.54 and the second at 131.08. Their
@@ -490,7 +491,8 @@ namespace FENRATRA.Views
                     path.LineTo(0, info.Height * 0.8f);
                     path.Close();
 
-                    canvas.DrawPath(path, new SKPaint { Color = buildingModel.Colors.DarkAccent.ToSKColor() });
+                    using (var paint = new SKPaint { Color = buildingModel.Colors.DarkAccent.ToSKColor() })
+                        canvas.DrawPath(path, paint);
                 }
 
                 using (var path = new SKPath())
@@ -500,7 +502,8 @@ namespace FENRATRA.Views
                     path.LineTo(0, info.Height * 0.6f);
                     path.Close();
 
-                    canvas.DrawPath(path, new SKPaint { Color = buildingModel.Colors.ExtraDarkAccent.ToSKColor() });
+                    using (var paint = new SKPaint { Color = buildingModel.Colors.ExtraDarkAccent.ToSKColor() })
+                        canvas.DrawPath(path, paint);
                 }
             }
             catch (Exception ex) { ExceptionService.ToLogUnhandledException(ex, "[BuildingPage/CellBackgroundCanvas_PaintSurface]"); }
@@ -729,7 +732,7 @@ namespace FENRATRA.Views
                 if (building == null)
                 {
                     await DisplayAlert("Error", "Oop's something went wrong while selecting building, please try again!", "OK");
-                    ((ListView)sender).SelectedItem = null;
+                    lstBuildings.SelectedItem = null;
                     return;
                 }
 
@@ -738,7 +741,7 @@ namespace FENRATRA.Views
 
                 BuildingModel buildingModel = SqliteModelHelper.ConvertToBuildingModel(model);
 
-                ((ListView)sender).SelectedItem = null;
+                lstBuildings.SelectedItem = null;
                 Common.crackImageModels = new List<Models.CrackImageModel>();
                 Common.Signature_Path1 = "";
                 Common.Signature_Path2 = "";

@@ -337,7 +337,7 @@ namespace FENRATRA.Views
                                 {
                                     System.IO.File.Delete(crackImageModel.FileName);
                                 }
-                                Services.Common.crackImageModels = Services.Common.crackImageModels.Where(x => x.AutoId == autoId && x.Id != id).ToList();
+                                Services.Common.crackImageModels = Services.Common.crackImageModels.Where(x => !(x.AutoId == autoId && x.Id == id)).ToList();
                                 crackImageDataAccessService.RemoveCrackImageByBuildIdAndId(autoId, id);
                             }
                         }                        
@@ -445,7 +445,9 @@ namespace FENRATRA.Views
             }
             catch (Exception ex)
             {
+                // Logged, then passed on, so no caller reports a save that did not happen.
                 ExceptionService.ToLogUnhandledException(ex, "[BuildingSurveyTabbedPage/SaveToLocalDB()]");
+                throw;
             }
         }
 
@@ -520,6 +522,7 @@ namespace FENRATRA.Views
             catch (Exception ex)
             {
                 ExceptionService.ToLogUnhandledException(ex, "[BuildingSurveyTabbedPage/BtnFabSave_Clicked()]");
+                await DisplayAlert("Error", "Oop's something went wrong! Please try again.", "OK");
             }
         }
         private async void BtnFabSubmit_Clicked(object sender, EventArgs e)
@@ -540,6 +543,7 @@ namespace FENRATRA.Views
             catch (Exception ex)
             {
                 ExceptionService.ToLogUnhandledException(ex, "[BuildingSurveyTabbedPage/BtnFabSubmit_Clicked()]");
+                await DisplayAlert("Error", "Oop's something went wrong! Please try again.", "OK");
             }
         }
 

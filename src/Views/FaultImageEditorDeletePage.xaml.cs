@@ -518,9 +518,8 @@ namespace FENRATRA.Views
                         {
                             System.IO.File.Delete(res.ThumbnailFileName);
                         }                       
-                        // The resulting list holds only entries with this AutoId other than the
-                        // one being deleted.
-                        Common.crackImageModels = Common.crackImageModels.ToList().Where(x => x.AutoId == imageModel.AutoId && !(x.Id == imageModel.Id)).ToList();
+                        // The resulting list holds every entry but the one being deleted.
+                        Common.crackImageModels = Common.crackImageModels.ToList().Where(x => !(x.AutoId == imageModel.AutoId && x.Id == imageModel.Id)).ToList();
                         //Delete from Local database
                         cr.RemoveCrackImageByBuildIdAndId(imageModel.AutoId, imageModel.Id);
                     }

@@ -69,7 +69,7 @@ namespace FENRATRA.Views
                 }
 
 
-                string emailpattern = @"[A-Z0-9a-z._%+-]+@[A-Za-z0-9.-]+\.[A-Za-z]{2,6}";
+                string emailpattern = @"^[A-Z0-9a-z._%+-]+@[A-Za-z0-9.-]+\.[A-Za-z]{2,6}$";
 
                 if (!Regex.IsMatch(txtEmail.Text, emailpattern))
                 {

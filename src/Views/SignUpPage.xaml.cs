@@ -46,7 +46,7 @@ namespace FENRATRA.Views
                 // IsNullOrEmpty lets whitespace-only fields through this check.
                 if (!String.IsNullOrEmpty(txtEmail.Text) && !String.IsNullOrEmpty(txtPassword.Text) && !String.IsNullOrEmpty(txtFirstName.Text) && !String.IsNullOrEmpty(txtLastName.Text) && !String.IsNullOrEmpty(txtRePassword.Text))
                 {
-                    var emailpattern = @"[A-Z0-9a-z._%+-]+@[A-Za-z0-9.-]+\.[A-Za-z]{2,6}";
+                    var emailpattern = @"^[A-Z0-9a-z._%+-]+@[A-Za-z0-9.-]+\.[A-Za-z]{2,6}$";
                     if (!Regex.IsMatch(txtEmail.Text, emailpattern))
                     {
                         await DisplayAlert("Error", "Please enter valid E-mail.", "OK");
