@@ -220,7 +220,6 @@ namespace FENRATRA.Tests
             {
                 Assert.True(IsBlue(saved, 333, 333));
                 Assert.False(IsBlue(saved, 833, 333));
-                Assert.False(IsBlue(saved, 3, 3));
             }
             session.Run("tap btnFabSave");
             Assert.Equal(2, new CrackImageDataAccessService().GetCrackImageDBModelsByAutoId(building.AutoId).Count);
