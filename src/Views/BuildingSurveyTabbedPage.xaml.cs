@@ -88,8 +88,7 @@ namespace FENRATRA.Views
                 BuildingDBModel model = buildingDataAccessService.GetBuildingByAutoId(buildingModel.AutoId);
                 if(model != null)
                 {
-                    var buildingModelSqLite = SqliteModelHelper.ConvertToBuildingModel(model);
-                    buildingModel = buildingModelSqLite;
+                    buildingModel = SqliteModelHelper.ConvertToBuildingModel(model);
                     if (!string.IsNullOrEmpty(model.SignPath1))
                     {
                         // The signature paths are kept in shared state because SaveToLocalDB reads
@@ -105,24 +104,24 @@ namespace FENRATRA.Views
 
                     CrackImageDataAccessService crackImageDataAccessService = new CrackImageDataAccessService();
                     var crackImageDBModels = crackImageDataAccessService.GetCrackImageDBModelsByAutoId(buildingModel.AutoId);
-                    foreach (var crackImageModel in crackImageDBModels)
+                    foreach (var crackImageDBModel in crackImageDBModels)
                     {
                         // Each stored image row is copied into a view model that is marked as
                         // unsynced.
-                        CrackImageModel crackImageModelObj = new CrackImageModel()
+                        CrackImageModel crackImageModel = new CrackImageModel()
                         {
-                            Id = crackImageModel.Id,
-                            AutoId = crackImageModel.AutoId,
-                            BuildingId = crackImageModel.BuildingId,
-                            ImageId = crackImageModel.ImageId,
-                            DBbuildingid = crackImageModel.DBbuildingid,
-                            FileName = crackImageModel.FileName,
-                            ShortFileName = crackImageModel.ShortFileName,
-                            Caption = crackImageModel.Caption,
+                            Id = crackImageDBModel.Id,
+                            AutoId = crackImageDBModel.AutoId,
+                            BuildingId = crackImageDBModel.BuildingId,
+                            ImageId = crackImageDBModel.ImageId,
+                            DBbuildingid = crackImageDBModel.DBbuildingid,
+                            FileName = crackImageDBModel.FileName,
+                            ShortFileName = crackImageDBModel.ShortFileName,
+                            Caption = crackImageDBModel.Caption,
                             IsSync = false
                         };
 
-                        buildingModel.buildingCrackImageModels.Add(crackImageModelObj);
+                        buildingModel.buildingCrackImageModels.Add(crackImageModel);
                     }
                     // The stored images are copied into the shared list only when it is empty, so
                     // images already taken in this session are not replaced by the database copy.
@@ -215,25 +214,25 @@ namespace FENRATRA.Views
                     foreach (var crackImageModel in crackImageModels)
                     {
                         // Create sub stack that holds image & caption
-                        var subStack1 = new StackLayout();
-                        subStack1.BackgroundColor = Xamarin.Forms.Color.FromHex("ECEFF1");
-                        subStack1.Margin = new Thickness(5);
-                        subStack1.Padding = new Thickness(2);
-                        subStack1.HorizontalOptions = LayoutOptions.FillAndExpand;
+                        var imageEntryStack = new StackLayout();
+                        imageEntryStack.BackgroundColor = Xamarin.Forms.Color.FromHex("ECEFF1");
+                        imageEntryStack.Margin = new Thickness(5);
+                        imageEntryStack.Padding = new Thickness(2);
+                        imageEntryStack.HorizontalOptions = LayoutOptions.FillAndExpand;
 
-                        var gridImage1 = new Grid();
-                        gridImage1.ColumnDefinitions.Add(
+                        var imageGrid = new Grid();
+                        imageGrid.ColumnDefinitions.Add(
                         new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 
-                        // Add image to subStack1
-                        var image1 = new Image();
-                        image1.Source = ImageSource.FromFile(crackImageModel.FileName);
-                        image1.HeightRequest = 250;
+                        // Add image to imageEntryStack
+                        var photo = new Image();
+                        photo.Source = ImageSource.FromFile(crackImageModel.FileName);
+                        photo.HeightRequest = 250;
                         // The photo and the delete icon share grid cell 0,0, so the icon sits at
                         // the top end corner of the photo.
-                        gridImage1.Children.Add(image1, 0, 0);
+                        imageGrid.Children.Add(photo, 0, 0);
 
-                        // Add delete image to subStack1
+                        // Add delete image to imageEntryStack
                         var imageDelete = new Image();
                         imageDelete.Source = "ic_delete.png";
                         imageDelete.HeightRequest = 30;
@@ -250,17 +249,17 @@ namespace FENRATRA.Views
                         var tapGestureRecognizer = new TapGestureRecognizer();
                         tapGestureRecognizer.Tapped += btnImageTrashTap_Clicked;
                         imageDelete.GestureRecognizers.Add(tapGestureRecognizer);
-                        gridImage1.Children.Add(imageDelete, 0, 0);
+                        imageGrid.Children.Add(imageDelete, 0, 0);
 
-                        subStack1.Children.Add(gridImage1);
+                        imageEntryStack.Children.Add(imageGrid);
 
-                        // Add caption to subStack1
-                        var subStack2 = new StackLayout();
-                        subStack2.BackgroundColor = Xamarin.Forms.Color.Transparent;
-                        subStack2.Margin = new Thickness(1);
-                        subStack2.Padding = new Thickness(1);
-                        subStack2.Orientation = StackOrientation.Vertical;
-                        var lblcaption = new Label
+                        // Add caption to imageEntryStack
+                        var captionStack = new StackLayout();
+                        captionStack.BackgroundColor = Xamarin.Forms.Color.Transparent;
+                        captionStack.Margin = new Thickness(1);
+                        captionStack.Padding = new Thickness(1);
+                        captionStack.Orientation = StackOrientation.Vertical;
+                        var lblCaptionTitle = new Label
                         {
                             Text = "Caption = ",
                             TextColor = Xamarin.Forms.Color.Black,
@@ -269,9 +268,9 @@ namespace FENRATRA.Views
                             VerticalTextAlignment = TextAlignment.Center,
                             HorizontalTextAlignment = TextAlignment.Start
                         };
-                        subStack2.Children.Add(lblcaption);
+                        captionStack.Children.Add(lblCaptionTitle);
 
-                        var lblcaption1 = new Label
+                        var lblCaptionText = new Label
                         {
                             Text = crackImageModel.Caption,
                             TextColor = Xamarin.Forms.Color.Black,
@@ -280,11 +279,11 @@ namespace FENRATRA.Views
                             VerticalTextAlignment = TextAlignment.Center,
                             HorizontalTextAlignment = TextAlignment.Start
                         };
-                        subStack2.Children.Add(lblcaption1);
+                        captionStack.Children.Add(lblCaptionText);
 
-                        subStack1.Children.Add(subStack2);
+                        imageEntryStack.Children.Add(captionStack);
 
-                        layoutFaultImages.Children.Add(subStack1);
+                        layoutFaultImages.Children.Add(imageEntryStack);
 
 
                     }
@@ -315,9 +314,9 @@ namespace FENRATRA.Views
                     {
                         // First part is the building AutoId, second the image Id, in the order
                         // written when the delete icon was built.
-                        string[] returnValue = image.StyleId.Split('_');
-                        int autoId = Convert.ToInt32(returnValue[0]);
-                        int id = Convert.ToInt32(returnValue[1]);
+                        string[] idParts = image.StyleId.Split('_');
+                        int autoId = Convert.ToInt32(idParts[0]);
+                        int id = Convert.ToInt32(idParts[1]);
                         CrackImageDBModel crackImageDBModel = crackImageDataAccessService.GetCrackImageById(autoId, id);
                         // Images already sent to the server stay on the device and in the list;
                         // only unsynced ones may be removed.
@@ -365,10 +364,9 @@ namespace FENRATRA.Views
                     // Short file names follow "AutoId_BuildingId_N.jpg" as built below, so the
                     // third part before the dot is the last image number, e.g. "12_B7_3.jpg" gives
                     // 3.
-                    var returnValue = model.ShortFileName.Split('_');
-                    var returnValue2 = returnValue[2].Split('.');
-                    var imgno = Convert.ToInt32(returnValue2[0]);
-                    imageNumber = imgno;
+                    var nameParts = model.ShortFileName.Split('_');
+                    var numberParts = nameParts[2].Split('.');
+                    imageNumber = Convert.ToInt32(numberParts[0]);
                 }
 
                 // The next photo takes the last stored number plus one, e.g. last 3 gives 4; with
@@ -455,10 +453,9 @@ namespace FENRATRA.Views
         {
             try
             {
-                int nextpage = 1;
                 // Tab indexes follow the order of the tabbed page's children: 0 is the first tab,
                 // 1 the second, 2 the third.
-                CurrentPage = Children[nextpage];
+                CurrentPage = Children[1];
             }
             catch (Exception ex)
             {
@@ -469,8 +466,7 @@ namespace FENRATRA.Views
         {
             try
             {
-                int previouspage = 0;
-                CurrentPage = Children[previouspage];
+                CurrentPage = Children[0];
             }
             catch(Exception ex)
             {
@@ -482,8 +478,7 @@ namespace FENRATRA.Views
         {
             try
             {
-                int nextpage = 2;
-                CurrentPage = Children[nextpage];
+                CurrentPage = Children[2];
             }
             catch (Exception ex)
             {
@@ -494,8 +489,7 @@ namespace FENRATRA.Views
         {
             try
             {
-                int previouspage = 1;
-                CurrentPage = Children[previouspage];
+                CurrentPage = Children[1];
             }
             catch (Exception ex)
             {
@@ -649,9 +643,9 @@ namespace FENRATRA.Views
         {
             try
             {
-                string length = (string)pickerLength.SelectedItem;
-                pickerBreath.SelectedItem = length;
-                lblAreaUnit.Text = length + " sq";
+                string unit = (string)pickerLength.SelectedItem;
+                pickerBreath.SelectedItem = unit;
+                lblAreaUnit.Text = unit + " sq";
             }
             catch (Exception ex)
             {
@@ -663,9 +657,9 @@ namespace FENRATRA.Views
         {
             try
             {
-                string length = (string)pickerBreath.SelectedItem;
-                pickerLength.SelectedItem = length;
-                lblAreaUnit.Text = length + " sq";
+                string unit = (string)pickerBreath.SelectedItem;
+                pickerLength.SelectedItem = unit;
+                lblAreaUnit.Text = unit + " sq";
             }
             catch (Exception ex)
             {
