@@ -27,8 +27,8 @@ namespace FENRATRA.Views
 	public partial class CrackHighlighterPage : ContentPage
 	{
 		Stream selectedFileStream;
-		SKPoint skPoint1 = new SKPoint();
-		SKPoint skPoint2 = new SKPoint();
+		SKPoint startPoint = new SKPoint();
+		SKPoint endPoint = new SKPoint();
 		private static string BuildingId = string.Empty;
 		private static int Id = 0;
 		private static int AutoId = 0;
@@ -40,7 +40,7 @@ namespace FENRATRA.Views
 		bool busy;
 		float right = 0;
 		float bottom = 0;
-		SKPaint paint = new SKPaint
+		SKPaint arrowHeadPaint = new SKPaint
 		{
 			Style = SKPaintStyle.Stroke,
 			Color = SKColors.Blue,
@@ -48,7 +48,7 @@ namespace FENRATRA.Views
 			StrokeCap = SKStrokeCap.Square,
 			StrokeJoin = SKStrokeJoin.Miter
 		};
-		SKPaint paint2 = new SKPaint
+		SKPaint linePaint = new SKPaint
 		{
 			Style = SKPaintStyle.Stroke,
 			Color = SKColors.Blue,
@@ -115,10 +115,8 @@ namespace FENRATRA.Views
 			{
 				var displayInfo = e.DisplayInfo;
 				var width = displayInfo.Width;
-				// This holds the density, not the height, as the second argument to
-				// SetCanvasHeight expects.
-				var height = displayInfo.Density;
-				SetCanvasHeight(width, height);
+				var density = displayInfo.Density;
+				SetCanvasHeight(width, density);
 			}
 			catch (Exception)
 			{
@@ -178,14 +176,14 @@ namespace FENRATRA.Views
 				{
 					// This replaces a bitmap that is smaller than the canvas with a freshly
 					// created SKBitmap of the canvas's size, drawing the old image into it.
-					SKBitmap sKBitmap = new SKBitmap(info.Width, info.Height);
+					SKBitmap canvasSizedBitmap = new SKBitmap(info.Width, info.Height);
 
-					using (SKCanvas canvas2 = new SKCanvas(sKBitmap))
+					using (SKCanvas bitmapCanvas = new SKCanvas(canvasSizedBitmap))
 					{
-						canvas2.Clear();
-						canvas2.DrawBitmap(saveBitmap, dest);
+						bitmapCanvas.Clear();
+						bitmapCanvas.DrawBitmap(saveBitmap, dest);
 					}
-					saveBitmap = sKBitmap;
+					saveBitmap = canvasSizedBitmap;
 				}
 				// The bitmap is stretched to fill the whole canvas. Touch mapping in
 				// ConvertToPixel assumes this same stretch.
@@ -216,8 +214,7 @@ namespace FENRATRA.Views
 							SKPath path = new SKPath();
 							path.MoveTo(ConvertToPixel(args.Location));
 							inProgressPaths.Add(args.Id, path);
-							skPoint1 = new SKPoint();
-							skPoint1 = ConvertToPixel(args.Location);
+							startPoint = ConvertToPixel(args.Location);
 						}
 						break;
 					case TouchActionType.Released:
@@ -225,8 +222,7 @@ namespace FENRATRA.Views
 						{
 							completedPaths.Add(inProgressPaths[args.Id]);
 							inProgressPaths.Remove(args.Id);
-							skPoint2 = new SKPoint();
-							skPoint2 = ConvertToPixel(args.Location);
+							endPoint = ConvertToPixel(args.Location);
 							UpdateBitmap();
 							// A snapshot is pushed after every finished arrow. Undo takes these
 							// snapshots back off in order, and the first entry is always the photo
@@ -285,22 +281,22 @@ namespace FENRATRA.Views
 						// Uses only the latest press and release points, so each release draws one
 						// straight line plus a head. The freehand path kept in completedPaths is
 						// never drawn.
-						canvas.DrawLine(skPoint1, skPoint2, paint2);
+						canvas.DrawLine(startPoint, endPoint, linePaint);
 
 						int arrowLength = 15;
 
 						// Rotate clockwise
-						float x1 = skPoint1.X;
-						float y1 = skPoint1.Y;
+						float x1 = startPoint.X;
+						float y1 = startPoint.Y;
 
-						float x2 = skPoint2.X;
-						float y2 = skPoint2.Y;
+						float x2 = endPoint.X;
+						float y2 = endPoint.Y;
 
 						float deltaX = x1 - x2;
 						float deltaY = y1 - y2;
 
 						// Angle of the vector pointing from the release point back to the press
-						// point. The arrow head is therefore built at skPoint1, the point where
+						// point. The arrow head is therefore built at startPoint, the point where
 						// the stroke began.
 						double alpha = Math.Atan2(deltaY, deltaX);
 						double clockwiseArrowDegree = ConvertToRadians(45);
@@ -317,9 +313,9 @@ namespace FENRATRA.Views
 
 						// The corner coordinates are cut to whole pixels before the path is built,
 						// while the tip keeps the exact press point.
-						double[] arrowDataYPoints = new double[] { skPoint1.Y, (int)cy1, (int)cy2 };
+						double[] arrowDataYPoints = new double[] { startPoint.Y, (int)cy1, (int)cy2 };
 
-						double[] arrowDataXPoints = new double[] { skPoint1.X, (int)cx1, (int)cx2 };
+						double[] arrowDataXPoints = new double[] { startPoint.X, (int)cx1, (int)cx2 };
 
 						var path = new SKPath
 						{
@@ -331,7 +327,7 @@ namespace FENRATRA.Views
 						path.LineTo((float)arrowDataXPoints[2], (float)arrowDataYPoints[2]);
 						path.LineTo((float)arrowDataXPoints[0], (float)arrowDataYPoints[0]);
 
-						canvas.DrawPath(path, paint);
+						canvas.DrawPath(path, arrowHeadPaint);
 						path.Close();
 					}
 					canvasView.InvalidateSurface();
@@ -392,12 +388,12 @@ namespace FENRATRA.Views
 		{
 			try
 			{
-				Entry pEntry = (Entry)sender;
+				Entry entry = (Entry)sender;
 				// The last typed character is removed when it is "#", and the user is then
 				// alerted.
-				if (pEntry.Text.EndsWith("#"))
+				if (entry.Text.EndsWith("#"))
 				{
-					pEntry.Text = pEntry.Text.Substring(0, pEntry.Text.Length - 1);
+					entry.Text = entry.Text.Substring(0, entry.Text.Length - 1);
 					await DisplayAlert("Error", "Character # is prevented from entering in this input!", "OK");
 				}
 			}
@@ -413,8 +409,8 @@ namespace FENRATRA.Views
 			{
 				completedPaths.Clear();
 				inProgressPaths.Clear();
-				skPoint1 = new SKPoint();
-				skPoint2 = new SKPoint();
+				startPoint = new SKPoint();
+				endPoint = new SKPoint();
 				// Undo drops the newest snapshot and restores the one before it. The first
 				// snapshot is never removed, so repeated taps stop at the bare photo. With an
 				// empty list, index 0 throws, and the catch below logs it.
@@ -550,22 +546,21 @@ namespace FENRATRA.Views
 					completedPaths.Clear();
 					inProgressPaths.Clear();
 					lstSKBitmap.Clear();
-					StoreCameraMediaOptions StoreCameraMediaOptions = new StoreCameraMediaOptions
+					StoreCameraMediaOptions mediaOptions = new StoreCameraMediaOptions
 					{
 						SaveToAlbum = false,
 						Name = "test.jpg",
 						CompressionQuality = 80,
 						PhotoSize = PhotoSize.Medium
 					};
-					MediaFile file = await CrossMedia.Current.TakePhotoAsync(StoreCameraMediaOptions);
+					MediaFile file = await CrossMedia.Current.TakePhotoAsync(mediaOptions);
 					if (file == null)
 					{
 						actInd.IsVisible = false;
 						actInd.IsRunning = false;
 						return;
 					}
-					Stream fileStream = file.GetStream();
-					selectedFileStream = fileStream;
+					selectedFileStream = file.GetStream();
 					canvasView.InvalidateSurface();
 
 					// Deleting unncessary file generated by camera image capture

@@ -31,7 +31,7 @@ namespace FENRATRA.Views
         float right = 0, bottom = 0;
         bool isSmallImage = false;
         string ImageFolder = "/storage/emulated/0/FENRATRA/FaultImages";
-        readonly SKPaint paint = new SKPaint
+        readonly SKPaint arrowHeadPaint = new SKPaint
         {
             Style = SKPaintStyle.Stroke,
             Color = SKColors.Red,
@@ -39,7 +39,7 @@ namespace FENRATRA.Views
             StrokeCap = SKStrokeCap.Square,
             StrokeJoin = SKStrokeJoin.Miter
         };
-        readonly SKPaint paint2 = new SKPaint
+        readonly SKPaint linePaint = new SKPaint
         {
             Style = SKPaintStyle.Stroke,
             Color = SKColors.Red,
@@ -63,8 +63,8 @@ namespace FENRATRA.Views
             txtCpation.Text = imageModel.Caption;
         }
        
-        SKPoint skPoint1;
-        SKPoint skPoint2;
+        SKPoint startPoint;
+        SKPoint endPoint;
         int DbBuildingId;
         string filePath = null;
         protected override void OnAppearing()
@@ -176,16 +176,16 @@ namespace FENRATRA.Views
                         if(saveBitmap.Width< info.Width || saveBitmap.Height < info.Height)
                         {
                             isSmallImage = true;
-                            paint.StrokeWidth = 15;
-                            paint2.StrokeWidth = 15;
+                            arrowHeadPaint.StrokeWidth = 15;
+                            linePaint.StrokeWidth = 15;
                         }
                     }
                 }
                 else if (saveBitmap.Width < info.Width || saveBitmap.Height < info.Height)
                 {
                     isSmallImage = true;
-                    paint.StrokeWidth = 15;
-                    paint2.StrokeWidth = 15;
+                    arrowHeadPaint.StrokeWidth = 15;
+                    linePaint.StrokeWidth = 15;
                 }
                 canvas.Clear();
                 //draws your bitmap on screen
@@ -221,8 +221,7 @@ namespace FENRATRA.Views
                             SKPath path = new SKPath();
                             path.MoveTo(ConvertToPixel(args.Location));
                             inProgressPaths.Add(args.Id, path);
-                            skPoint1 = new SKPoint();
-                            skPoint1 = ConvertToPixel(args.Location); // set start drag point
+                            startPoint = ConvertToPixel(args.Location); // set start drag point
 
                         }
                         break;
@@ -232,8 +231,7 @@ namespace FENRATRA.Views
                         {
                             completedPaths.Add(inProgressPaths[args.Id]);
                             inProgressPaths.Remove(args.Id);
-                            skPoint2 = new SKPoint();
-                            skPoint2 = ConvertToPixel(args.Location); // set last drag point
+                            endPoint = ConvertToPixel(args.Location); // set last drag point
 
                             // Each finished drag burns one arrow into the bitmap pixels. The drawn
                             // paths are not redrawn later, so the bitmap itself is the only record
@@ -282,8 +280,7 @@ namespace FENRATRA.Views
         {
             // A zero-length vector divides by zero and yields NaN components.
             var distance = (float)Math.Sqrt(pt.X * pt.X + pt.Y * pt.Y);
-            var scaled = new PointF(pt.X / distance, pt.Y / distance);
-            return scaled;
+            return new PointF(pt.X / distance, pt.Y / distance);
         }
         public double ConvertToRadians(double angle)
         {
@@ -297,12 +294,12 @@ namespace FENRATRA.Views
                 {
                     using (SKCanvas canvas = new SKCanvas(saveBitmap))
                     {
-                        canvas.DrawLine(skPoint1, skPoint2, paint2);
+                        canvas.DrawLine(startPoint, endPoint, linePaint);
                         int size = 15;
-                        float x1 = skPoint1.X;
-                        float y1 = skPoint1.Y;
-                        float x2 = skPoint2.X;
-                        float y2 = skPoint2.Y;
+                        float x1 = startPoint.X;
+                        float y1 = startPoint.Y;
+                        float x2 = endPoint.X;
+                        float y2 = endPoint.Y;
 
                         // The angle points from the end of the drag back toward its start, so the
                         // arrowhead sits at the start point.
@@ -329,7 +326,7 @@ namespace FENRATRA.Views
                         path.LineTo((float)xCoord[1], (float)yCoord[1]);
                         path.LineTo((float)xCoord[2], (float)yCoord[2]);
                         path.LineTo((float)xCoord[0], (float)yCoord[0]);
-                        canvas.DrawPath(path, paint);
+                        canvas.DrawPath(path, arrowHeadPaint);
                         path.Close();
                     }
                     // Force the drawing Canvas to be redrawn on the screen
@@ -372,10 +369,8 @@ namespace FENRATRA.Views
                 actInd.IsVisible = true;
                 actInd.IsRunning = true;
                 actInd.IsEnabled = true;               
-                string filename = "";
-                string Thumbnailfilename = "";
-                filename = ImageFolder + "/" + imageModel.ShortFileName;
-                Thumbnailfilename = ImageFolder + "/" + imageModel.ThumbnailShortFileName;
+                string filename = ImageFolder + "/" + imageModel.ShortFileName;
+                string thumbnailFilename = ImageFolder + "/" + imageModel.ThumbnailShortFileName;
                 // The full image is re-encoded from the edited bitmap, so the saved file includes
                 // the arrows.
                 using var image = SKImage.FromBitmap(saveBitmap);
@@ -402,17 +397,17 @@ namespace FENRATRA.Views
                 {
                     File.Delete(filename);
                 }
-                if (File.Exists(Thumbnailfilename))
+                if (File.Exists(thumbnailFilename))
                 {
-                    File.Delete(Thumbnailfilename);
+                    File.Delete(thumbnailFilename);
                 }
 
-                using (FileStream fileStream1 = new FileStream(Thumbnailfilename, FileMode.Create, FileAccess.Write))
+                using (FileStream thumbnailFileStream = new FileStream(thumbnailFilename, FileMode.Create, FileAccess.Write))
                 {
                     // The stream is rewound before copying so that the copy starts from the first
                     // byte.
                     streamThumbnail.Position = 0;
-                    streamThumbnail.CopyTo(fileStream1);
+                    streamThumbnail.CopyTo(thumbnailFileStream);
                 }
 
                 using (FileStream fileStream = new FileStream(filename, FileMode.Create, FileAccess.Write))
@@ -423,10 +418,10 @@ namespace FENRATRA.Views
                     stream.CopyTo(fileStream);
                 }                  
                
-                CrackImageDataAccessService cr = new CrackImageDataAccessService();
+                CrackImageDataAccessService crackImageDataAccessService = new CrackImageDataAccessService();
                 // The record is only updated when it still exists in the local database. Otherwise
                 // no alert is shown and the page stays open.
-                CrackImageDBModel imageDBModel = cr.GetCrackImageById(imageModel.AutoId, imageModel.Id);
+                CrackImageDBModel imageDBModel = crackImageDataAccessService.GetCrackImageById(imageModel.AutoId, imageModel.Id);
                 if (imageDBModel != null)
                 {
                     CrackImageModel model = new CrackImageModel()
@@ -443,18 +438,18 @@ namespace FENRATRA.Views
                         IsSync = imageModel.IsSync,
                         ImageId = imageModel.ImageId                            
                     };
-                    cr.SaveCrackImagesDBModel(model);
+                    crackImageDataAccessService.SaveCrackImagesDBModel(model);
                     //Update the Image caption in common model
-                    var res = Common.crackImageModels.ToList().Where(x => x.AutoId == imageModel.AutoId && x.Id == imageModel.Id).FirstOrDefault();
-                    if (res != null)
+                    var listedImage = Common.crackImageModels.ToList().Where(x => x.AutoId == imageModel.AutoId && x.Id == imageModel.Id).FirstOrDefault();
+                    if (listedImage != null)
                     {
                         // Select is used for its side effect on each matching item. ToList forces
                         // the lazy query to run.
                         Common.crackImageModels
-                            .Where(S => S.AutoId == imageModel.AutoId && S.Id == imageModel.Id)
-                            .Select(S => {
-                                S.Caption = model.Caption;
-                                return S;
+                            .Where(x => x.AutoId == imageModel.AutoId && x.Id == imageModel.Id)
+                            .Select(x => {
+                                x.Caption = model.Caption;
+                                return x;
                             }).ToList();
                     } 
                     // Releases the large bitmaps before navigating away.
@@ -496,8 +491,8 @@ namespace FENRATRA.Views
                 bool result = await DisplayAlert("Delete", "Do you want to remove this image?", "YES", "CANCEL");
                 if (result)
                 {
-                    CrackImageDataAccessService cr = new CrackImageDataAccessService();
-                    var imageDBModel =cr.GetCrackImageById(imageModel.AutoId, imageModel.Id);
+                    CrackImageDataAccessService crackImageDataAccessService = new CrackImageDataAccessService();
+                    var imageDBModel =crackImageDataAccessService.GetCrackImageById(imageModel.AutoId, imageModel.Id);
                     // Images already synced to the server are not deleted locally. The early
                     // return still passes through finally, which restores the button state.
                     if (imageDBModel.IsSync)
@@ -505,23 +500,23 @@ namespace FENRATRA.Views
                         await DisplayAlert("Cannot Delete","This image is already synced to server","OK");
                         return;
                     }
-                    var res = Common.crackImageModels.ToList().Where(x => x.AutoId == imageModel.AutoId && x.Id == imageModel.Id).FirstOrDefault();
-                    if (res != null)
+                    var listedImage = Common.crackImageModels.ToList().Where(x => x.AutoId == imageModel.AutoId && x.Id == imageModel.Id).FirstOrDefault();
+                    if (listedImage != null)
                     {
                         // Files are located through the shared in-memory list and not through the
                         // database record.
-                        if (System.IO.File.Exists(res.FileName))
+                        if (System.IO.File.Exists(listedImage.FileName))
                         {
-                            System.IO.File.Delete(res.FileName);
+                            System.IO.File.Delete(listedImage.FileName);
                         }
-                        if (System.IO.File.Exists(res.ThumbnailFileName))
+                        if (System.IO.File.Exists(listedImage.ThumbnailFileName))
                         {
-                            System.IO.File.Delete(res.ThumbnailFileName);
+                            System.IO.File.Delete(listedImage.ThumbnailFileName);
                         }                       
                         // The resulting list holds every entry but the one being deleted.
                         Common.crackImageModels = Common.crackImageModels.ToList().Where(x => !(x.AutoId == imageModel.AutoId && x.Id == imageModel.Id)).ToList();
                         //Delete from Local database
-                        cr.RemoveCrackImageByBuildIdAndId(imageModel.AutoId, imageModel.Id);
+                        crackImageDataAccessService.RemoveCrackImageByBuildIdAndId(imageModel.AutoId, imageModel.Id);
                     }
                     await Navigation.PopAsync();
                 }
@@ -561,8 +556,8 @@ namespace FENRATRA.Views
             {
                 completedPaths.Clear();
                 inProgressPaths.Clear();
-                skPoint1 = new SKPoint();
-                skPoint2 = new SKPoint();
+                startPoint = new SKPoint();
+                endPoint = new SKPoint();
                 if (lstSKBitmap.Count > 1)
                 {
                     // Undo step. The last snapshot is dropped and the one before it becomes the

@@ -23,13 +23,13 @@ namespace FENRATRA.Views
                 InitializeComponent();
                 ImageName = imageName;
 
-                TapGestureRecognizer btnSubmitSign = new TapGestureRecognizer();
-                btnSubmitSign.Tapped += OnSubmitSignatureClicked;
-                SubmitButton.GestureRecognizers.Add(btnSubmitSign);
+                TapGestureRecognizer submitTap = new TapGestureRecognizer();
+                submitTap.Tapped += OnSubmitSignatureClicked;
+                SubmitButton.GestureRecognizers.Add(submitTap);
 
-                TapGestureRecognizer btnBackButton = new TapGestureRecognizer();
-                btnBackButton.Tapped += OnBackButtonClicked;
-                BackButton.GestureRecognizers.Add(btnBackButton);
+                TapGestureRecognizer backTap = new TapGestureRecognizer();
+                backTap.Tapped += OnBackButtonClicked;
+                BackButton.GestureRecognizers.Add(backTap);
 
                 GetPermission("Storage");
             }
@@ -63,8 +63,6 @@ namespace FENRATRA.Views
                 string ImageFolder = "/storage/emulated/0/FENRATRA/Signs/";
                 using var signImage = await signatureView.GetImageStreamAsync(SignatureImageFormat.Png);
 
-                string filename = "";
-
                 if (!Directory.Exists("/storage/emulated/0/FENRATRA"))
                 {
                     Directory.CreateDirectory("/storage/emulated/0/FENRATRA");
@@ -80,7 +78,7 @@ namespace FENRATRA.Views
                     Directory.CreateDirectory(ImageFolder);
                 }
 
-                filename = ImageFolder + ImageName;
+                string filename = ImageFolder + ImageName;
 
                 // The match is case-sensitive: a name containing "Survey" goes to the survey path,
                 // and every other name goes to the other path.
