@@ -33,7 +33,6 @@ namespace FENRATRA
         {
             get
             {
-                string exceptionPath = string.Empty;
                 string fileName = "FENRATRAFatalLog.txt";
                 // A fixed external-storage location, so it only resolves where that path exists.
                 string folder = "/storage/emulated/0/FENRATRA/Exception";
@@ -45,8 +44,7 @@ namespace FENRATRA
                 {
                     Directory.CreateDirectory(folder);
                 }
-                exceptionPath = Path.Combine(folder, fileName);
-                return exceptionPath;
+                return Path.Combine(folder, fileName);
             }
         }
 
@@ -60,7 +58,7 @@ namespace FENRATRA
             string userName="";
             CredentialsDataAccess credentialsDataAccess = new CredentialsDataAccess();
             CredentialModel credentialModel = credentialsDataAccess.GetCredentials();
-            if ((credentialModel != null))
+            if (credentialModel != null)
                 userName = credentialModel.UserName;
             // With no file or an empty file the model comes back with all fields unset.
             if (File.Exists(ExceptionService.FilePath))
@@ -139,8 +137,7 @@ namespace FENRATRA
                         var response = await client.PostAsync(ServerDetailService.Path_SaveException, content);
                         if (response.StatusCode == HttpStatusCode.OK)
                         {
-                            var result = await response.Content.ReadAsStringAsync();
-                            responseData = result;
+                            responseData = await response.Content.ReadAsStringAsync();
 
                         }
                         else
@@ -201,8 +198,7 @@ namespace FENRATRA
                         var response = await client.PostAsync(ServerDetailService.Path_SaveException, content);
                         if (response.StatusCode == HttpStatusCode.OK)
                         {
-                            var result = await response.Content.ReadAsStringAsync();
-                            responseData = result;
+                            responseData = await response.Content.ReadAsStringAsync();
                         }
                         else
                         {

@@ -78,10 +78,10 @@ namespace FENRATRA.Tests
             profile.SaveUserInfoDBModel("Asha", "Rao", "555", "a@example.com", "u1");
             profile.SaveUserInfoDBModel("Asha", "Iyer", null, "a@example.com", "u1");
             Assert.Equal(1, database.Table<UserInfoDBModel>().Count());
-            Assert.Equal("Iyer", profile.GetCredentials().LastName);
-            Assert.Null(profile.GetCredentials().MobileNo);
-            profile.RemoveCredential();
-            Assert.Null(profile.GetCredentials());
+            Assert.Equal("Iyer", profile.GetUserInfo().LastName);
+            Assert.Null(profile.GetUserInfo().MobileNo);
+            profile.RemoveUserInfo();
+            Assert.Null(profile.GetUserInfo());
         }
     }
 }

@@ -37,9 +37,9 @@ namespace FENRATRA.Services
                             //fetch response
                             var jsonval = await response.Content.ReadAsStringAsync();
                             //json to Models convert
-                            var projects = JsonConvert.DeserializeObject(jsonval);
+                            var buildings = JsonConvert.DeserializeObject(jsonval);
                             //set it to the list  
-                            buildingList = JsonConvert.DeserializeObject<List<BuildingModel>>(projects.ToString());
+                            buildingList = JsonConvert.DeserializeObject<List<BuildingModel>>(buildings.ToString());
                         }
                         else if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
                         {

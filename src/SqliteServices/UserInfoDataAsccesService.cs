@@ -13,20 +13,20 @@ namespace FENRATRA.SqliteServices
         private static object collisionLock = new object();
         private SQLite.SQLiteConnection database;
         /// <summary>
-        /// Named Credentials but holds profile rows, loaded once at construction.
+        /// Profile rows, loaded once at construction.
         /// </summary>
-        public ObservableCollection<UserInfoDBModel> Credentials { get; set; }
+        public ObservableCollection<UserInfoDBModel> UserInfos { get; set; }
         public UserInfoDataAsccesService()
         {
             database = DependencyService.Get<IDatabaseConnection>().DbConnection();
             database.CreateTable<UserInfoDBModel>();
-            Credentials = new ObservableCollection<UserInfoDBModel>(database.Table<UserInfoDBModel>());
+            UserInfos = new ObservableCollection<UserInfoDBModel>(database.Table<UserInfoDBModel>());
         }
 
-        public UserInfoDataAsccesService(SQLite.SQLiteConnection database, ObservableCollection<UserInfoDBModel> credentials)
+        public UserInfoDataAsccesService(SQLite.SQLiteConnection database, ObservableCollection<UserInfoDBModel> userInfos)
         {
             this.database = database;
-            Credentials = credentials;
+            UserInfos = userInfos;
         }
 
 
@@ -46,7 +46,7 @@ namespace FENRATRA.SqliteServices
             };
             lock (collisionLock)
             {
-                var modelInDB = GetCredentials();
+                var modelInDB = GetUserInfo();
                 if (modelInDB != null)
                 {
                     database.Update(model);
@@ -58,9 +58,9 @@ namespace FENRATRA.SqliteServices
             }
         }
 
-        public void RemoveCredential()
+        public void RemoveUserInfo()
         {
-            var model = GetCredentials();
+            var model = GetUserInfo();
             lock (collisionLock)
             {
                 if (model != null)
@@ -73,7 +73,7 @@ namespace FENRATRA.SqliteServices
         /// <summary>
         /// Null until a profile has been saved.
         /// </summary>
-        public UserInfoDBModel GetCredentials()
+        public UserInfoDBModel GetUserInfo()
         {
             lock (collisionLock)
             {

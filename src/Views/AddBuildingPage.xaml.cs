@@ -82,10 +82,10 @@ namespace FENRATRA.Views
                     return;
                 }
 
-                DateTime temp;
+                DateTime parsedDate;
                 // Round-trips the picker's DateTime through its string form, which depends on the
                 // current culture's date format.
-                if (!DateTime.TryParse(dpDateOfSurvey.Date.ToString(), out temp))
+                if (!DateTime.TryParse(dpDateOfSurvey.Date.ToString(), out parsedDate))
                 {
                     await DisplayAlert("Error", "Please enter valid date of survey!", "CANCEL");
                     actInd.IsEnabled = false;
@@ -122,12 +122,11 @@ namespace FENRATRA.Views
 
                 AddBuildingViewModel model = (AddBuildingViewModel)BindingContext;
 
-                var d = Convert.ToDateTime(dpDateOfSurvey.Date);
-                var t = DateTime.Now;
+                var pickedDate = dpDateOfSurvey.Date;
+                var now = DateTime.Now;
                 // Keeps the calendar day picked by the user but stamps the current time of day,
                 // e.g. picked 12 March with the clock at 14:05:09 gives 12 March 14:05:09.
-                var dt = new DateTime(d.Year, d.Month, d.Day, t.Hour, t.Minute, t.Second);
-                model.DateOfSurvey = dt;
+                model.DateOfSurvey = new DateTime(pickedDate.Year, pickedDate.Month, pickedDate.Day, now.Hour, now.Minute, now.Second);
 
                 if (!AddToLocalDB(model))
                 {

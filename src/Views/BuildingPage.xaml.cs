@@ -176,18 +176,18 @@ namespace FENRATRA.Views
                             List<CrackImageDBModel> crackImageDBModels = crackImageDataAccessService.GetCrackImageDBModelsByAutoId(item.AutoId);
                             foreach (var img in crackImageDBModels)
                             {
-                                CrackImageModel dBModel = new CrackImageModel();
-                                dBModel.Id = img.Id;
-                                dBModel.ImageId = img.ImageId;
-                                dBModel.FileName = img.FileName;
-                                dBModel.ShortFileName = img.ShortFileName;
-                                dBModel.Caption = img.Caption;
+                                CrackImageModel crackImageModel = new CrackImageModel();
+                                crackImageModel.Id = img.Id;
+                                crackImageModel.ImageId = img.ImageId;
+                                crackImageModel.FileName = img.FileName;
+                                crackImageModel.ShortFileName = img.ShortFileName;
+                                crackImageModel.Caption = img.Caption;
                                 // Each image gets the server building id. The second pass looks
                                 // images up by this id.
-                                dBModel.DBbuildingid = building.Id;
-                                dBModel.IsSync = img.IsSync;
-                                dBModel.AutoId = img.AutoId;
-                                crackImageDataAccessService.SaveCrackImagesDBModel(dBModel);
+                                crackImageModel.DBbuildingid = building.Id;
+                                crackImageModel.IsSync = img.IsSync;
+                                crackImageModel.AutoId = img.AutoId;
+                                crackImageDataAccessService.SaveCrackImagesDBModel(crackImageModel);
                             }
                         }
                     }
@@ -214,7 +214,7 @@ namespace FENRATRA.Views
 
                 // Both lists are read again after the first pass. The run shows "nothing to sync"
                 // only when both are empty.
-                List<BuildingDBModel> buildingDBModels1 = buildingDataAccessService.GetCompletedBuildingsByProjectId(projectModel.Id);
+                List<BuildingDBModel> remainingCompletedBuildings = buildingDataAccessService.GetCompletedBuildingsByProjectId(projectModel.Id);
                 List<BuildingDBModel> buildings = buildingDataAccessService.GetSavedBuilding(projectModel.Id);
                 CrackImageDataAccessService crackImageDataAccessservice = new CrackImageDataAccessService();
                 BuildingService buildingservice = new BuildingService();
@@ -223,7 +223,7 @@ namespace FENRATRA.Views
                 // one. With no saved buildings this is infinity, but it is only used inside the
                 // loop below, which then never runs.
                 progressBarIncrementValue = 1 / (float)buildings.Count;
-                if (buildings.Count == 0 && buildingDBModels1.Count == 0)
+                if (buildings.Count == 0 && remainingCompletedBuildings.Count == 0)
                 {
                     await DisplayAlert("Info", "No building details found to save, please create building and submit the data and then sync the buildings.", "OK");
                 }
@@ -280,9 +280,9 @@ namespace FENRATRA.Views
                                 }
                                 else
                                 {
-                                    foreach (var item1 in crackImageModels)
+                                    foreach (var sentImage in crackImageModels)
                                     {
-                                        CrackImageDBModel crackImageDBModel = crackImageDataAccessservice.GetCrackImageByImageId(item1.ImageId);
+                                        CrackImageDBModel crackImageDBModel = crackImageDataAccessservice.GetCrackImageByImageId(sentImage.ImageId);
                                         CrackImageModel crackImage = new CrackImageModel()
                                         {
                                             Id = crackImageDBModel.Id,
@@ -319,9 +319,9 @@ namespace FENRATRA.Views
                                     }
                                     else
                                     {
-                                        foreach (var item1 in crackImageModels)
+                                        foreach (var sentImage in crackImageModels)
                                         {
-                                            CrackImageDBModel crackImageDBModel = crackImageDataAccessservice.GetCrackImageByImageId(item1.ImageId);
+                                            CrackImageDBModel crackImageDBModel = crackImageDataAccessservice.GetCrackImageByImageId(sentImage.ImageId);
                                             CrackImageModel crackImage = new CrackImageModel()
                                             {
                                                 Id = crackImageDBModel.Id,
@@ -725,10 +725,10 @@ namespace FENRATRA.Views
                     }
                 }
 
-                var v = ((TappedEventArgs)e).Parameter;
-                if (v == null) return;
+                var parameter = ((TappedEventArgs)e).Parameter;
+                if (parameter == null) return;
 
-                BuildingModel building = (BuildingModel)v;
+                BuildingModel building = (BuildingModel)parameter;
                 if (building == null)
                 {
                     await DisplayAlert("Error", "Oop's something went wrong while selecting building, please try again!", "OK");
@@ -790,12 +790,12 @@ namespace FENRATRA.Views
                         return;
                     }
                 }
-                var v = ((TappedEventArgs)e).Parameter;
-                if (v != null)
+                var parameter = ((TappedEventArgs)e).Parameter;
+                if (parameter != null)
                 {
                     // The tap parameter is the building's AutoId from the binding. A value of 0 is
                     // ignored.
-                    int buildingAutoId = (int)v;
+                    int buildingAutoId = (int)parameter;
                     if (buildingAutoId != 0)
                     {
                         // Only unsynced buildings are listed, because synced ones are removed

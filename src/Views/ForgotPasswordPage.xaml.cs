@@ -102,8 +102,7 @@ namespace FENRATRA.Views
                         actInd.IsEnabled = false;
                         actInd.IsRunning = false;
                         btnForgotPassword.IsEnabled = true;
-                        var ex = ApiExceptioService.CreateApiException(response);
-                        throw ex;
+                        throw ApiExceptioService.CreateApiException(response);
                     }
                     string resultString = await response.Content.ReadAsStringAsync();
                     // Success is decided by a substring in the body, not by the status code alone;

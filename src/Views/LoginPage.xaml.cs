@@ -70,8 +70,7 @@ namespace FENRATRA.Views
                     if (!response.IsSuccessStatusCode)
                     {
                         actInd.IsEnabled = false; actInd.IsRunning = false; btnLogin.IsEnabled = true;
-                        var ex = ApiExceptioService.CreateApiException(response);
-                        throw ex;
+                        throw ApiExceptioService.CreateApiException(response);
                     }
                     var answer = JObject.Parse(await response.Content.ReadAsStringAsync());
                     Common.token = (string)answer["access_token"];

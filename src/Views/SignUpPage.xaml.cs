@@ -83,8 +83,7 @@ namespace FENRATRA.Views
                             if(!response.IsSuccessStatusCode)
                             {
                                 actInd.IsEnabled = false; actInd.IsRunning = false; btnSignUp.IsEnabled = true;
-                                var ex = ApiExceptioService.CreateApiException(response);
-                                throw ex;
+                                throw ApiExceptioService.CreateApiException(response);
                             }
                             string resultString = await response.Content.ReadAsStringAsync();
                             // The body is matched by substring, and "Success" is tested first. A
